@@ -7,6 +7,21 @@ using Medias;
 
 namespace Devices
 {
+    // AVA command and reply codes (the first payload byte of a frame); the log requests are
+    // answered with the matching reply code, TIME is the panel's own time broadcast.
+    public enum Command : byte
+    {
+        GET_ROW = 0x83,
+        ROW = 0xC3,
+        GET_ROWRP = 0x84,
+        ROWRP = 0xC4,
+        GET_RLINE = 0x85,
+        RLINE = 0xC5,
+        PAROL = 0xC8,
+        SET_BRIGHTNESS = 0x8A,
+        TIME = 0xCA
+    }
+
     //AVA класс устройства  
     public class AVADevice : TTDevice
     {
@@ -44,7 +59,7 @@ namespace Devices
 
             CommunicationStatus ret = media.Connect(connectionProperties);
             // isConnected is true only when the transport reports Success.
-            isConnected = (ret == CommunicationStatus.Success);
+            isConnected = (ret == CommunicationStatus.OK);
             return ret;
         }
 
@@ -482,7 +497,7 @@ namespace Devices
             if (!ValidAnswer(result))
             {
                 if (Error != null)
-                    Error("Response not valid", CommunicationStatus.Fail);
+                    Error("Response not valid", CommunicationStatus.COMMONERROR);
                 return null;
             }
             else

@@ -55,7 +55,7 @@ namespace Devices
             media.OnSent += new EventHandler(MediaSent);
 
             CommunicationStatus status = media.Connect(connectionProperties);
-            isConnected = (status == CommunicationStatus.Succeed);
+            isConnected = (status == CommunicationStatus.OK);
             return status;
 
         }
@@ -270,7 +270,7 @@ namespace Devices
             if (result == null)
             {
                 if (__OnError != null)
-                    __OnError.Invoke("Response not valid", CommunicationStatus.Failed);
+                    __OnError.Invoke("Response not valid", CommunicationStatus.COMMONERROR);
                 return null;
 
             }
@@ -288,7 +288,7 @@ namespace Devices
                 if (!ValidAnswer(packet))
                 {
                     if (__OnError != null)
-                        __OnError.Invoke("Response not valid", CommunicationStatus.Failed);
+                        __OnError.Invoke("Response not valid", CommunicationStatus.COMMONERROR);
                     return null;
                 }
                 

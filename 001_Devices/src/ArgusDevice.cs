@@ -252,7 +252,7 @@ namespace Devices {
             {
                 // Vi har tagit emot något dåligt.
                 if (this.onError != null)
-                    this.onError("Response not valid", Medias.CommunicationStatus.InvalidResponse);
+                    this.onError("Response not valid", Medias.CommunicationStatus.COMMONERROR);
                 return null;
             }
             // Meddela att paketet skickats
@@ -270,7 +270,7 @@ namespace Devices {
             {
                 // Vi har tagit emot något dåligt.
                 if (this.onError != null)
-                    this.onError("Response not valid", Medias.CommunicationStatus.InvalidResponse);
+                    this.onError("Response not valid", Medias.CommunicationStatus.COMMONERROR);
                 return null;
             }
             else
@@ -418,7 +418,7 @@ namespace Devices {
             {
                 // Vi har tagit emot något dåligt.
                     if (this.onError != null)
-                    this.onError("Response not valid", Medias.CommunicationStatus.InvalidResponse);
+                    this.onError("Response not valid", Medias.CommunicationStatus.COMMONERROR);
                 return null;
                 }
             // Meddela att paketet skickats
@@ -436,7 +436,7 @@ namespace Devices {
                 {
                 // Vi har tagit emot något dåligt.
                     if (this.onError != null)
-                    this.onError("Response not valid", Medias.CommunicationStatus.InvalidResponse);
+                    this.onError("Response not valid", Medias.CommunicationStatus.COMMONERROR);
                     return null;
                     }
                 else

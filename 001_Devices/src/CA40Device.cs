@@ -48,7 +48,7 @@ namespace Devices {
 
             // The connected flag follows the status returned here, not the OnConnected event.
             CommunicationStatus status = media.Connect(connectionProperties);
-            isConnected = status == CommunicationStatus.SUCCESS;
+            isConnected = status == CommunicationStatus.OK;
             return status;
         }
 
@@ -110,7 +110,7 @@ namespace Devices {
             // The 300 is passed straight to the media layer as its wait value.
             byte[] result = media.SendCommand(command, 300);
             if (result == null) {
-                if (errorHandler != null) errorHandler("Response not valid", CommunicationStatus.DATA_INVALID);
+                if (errorHandler != null) errorHandler("Response not valid", CommunicationStatus.COMMONERROR);
                 return null;
             } else {
                 // The sent handler is given itself as the sender, not this device.
@@ -118,7 +118,7 @@ namespace Devices {
                 result = RemoveControlBytes(result);
                 result = ReverseAsciiRepresentation(result);
                 if (!ValidAnswer(result)) {
-                    if (errorHandler != null) errorHandler("Response not valid", CommunicationStatus.DATA_INVALID);
+                    if (errorHandler != null) errorHandler("Response not valid", CommunicationStatus.COMMONERROR);
                     return null;
                 }
                 result = RemoveXOR(result);

@@ -57,7 +57,7 @@ namespace Devices
 			media.OnError +=new Medias.ErrorOccuredEvent(MediaError);
 			media.OnSent += new EventHandler(MediaSent);
 			CommunicationStatus co = media.Connect(connectionProperties);
-			isConnected = (co == CommunicationStatus.Operational);
+			isConnected = (co == CommunicationStatus.OK);
 			return co;
 		}
 		private void MediaSent(object sender, EventArgs e)
@@ -417,7 +417,7 @@ namespace Devices
 			if(answer == null)
 			{
 				if(OnError != null) 
-					OnError("Response not valid", CommunicationStatus.Error);
+					OnError("Response not valid", CommunicationStatus.COMMONERROR);
 				return null;
 			}
 			int l = answer.Length;
@@ -429,7 +429,7 @@ namespace Devices
 			if(!ValidAnswer(answerPart))
 			{
 				if(OnError != null) 
-					OnError("Response not valid", CommunicationStatus.Error);
+					OnError("Response not valid", CommunicationStatus.COMMONERROR);
 				return null;
 			}
 			else
@@ -473,7 +473,7 @@ namespace Devices
 			if(answer == null)
 			{
 				if(OnError != null) 
-					OnError("Response not valid", CommunicationStatus.Error);
+					OnError("Response not valid", CommunicationStatus.COMMONERROR);
 				return null;
 			}
 			int l = answer.Length;
@@ -486,7 +486,7 @@ namespace Devices
 			if(!ValidAnswer(answerPart))
 			{
 				if(OnError != null) 
-					OnError("Response not valid", CommunicationStatus.Error);
+					OnError("Response not valid", CommunicationStatus.COMMONERROR);
 				return null;
 			}
 			else

@@ -71,7 +71,7 @@ namespace Devices
             byte[] response = media.SendCommand(command,40);
             if (response == null)
             {
-                if (OnError != null) OnError("Response not valid", CommunicationStatus.NotOK);
+                if (OnError != null) OnError("Response not valid", CommunicationStatus.COMMONERROR);
                 return null;
             }
             int rsize = response.Length;
@@ -81,7 +81,7 @@ namespace Devices
             Array.Copy(response, 0, res, 0, rsize);
             if (!ValidAnswer(res))
             {
-                if (OnError != null) OnError("Response not valid", CommunicationStatus.NotOK);
+                if (OnError != null) OnError("Response not valid", CommunicationStatus.COMMONERROR);
                 return null;
             }
             return res;

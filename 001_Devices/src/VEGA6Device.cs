@@ -139,7 +139,7 @@ namespace Devices
             if (answer == null)
             {
                 if (this.OnError != null)
-                    this.OnError("Response not valid", CommunicationStatus.CommunicationError);
+                    this.OnError("Response not valid", CommunicationStatus.COMMONERROR);
                 return null;
             }
             
@@ -158,7 +158,7 @@ namespace Devices
             if (!ValidAnswer(answer))
             {
                 if (this.OnError != null)
-                    this.OnError("Response not valid", CommunicationStatus.CommunicationError);
+                    this.OnError("Response not valid", CommunicationStatus.COMMONERROR);
                 return null;
             }
 

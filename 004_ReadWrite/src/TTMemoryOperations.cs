@@ -38,19 +38,19 @@ namespace ReadWrite
             switch (commType)
             {
                 case 0:
-                    device.CommunicationType = TTCommunicationType.TCP;
+                    device.CommunicationType = TTCommunicationType.RS232;
                     break;
                 case 1:
-                    device.CommunicationType = TTCommunicationType.COMM;
+                    device.CommunicationType = TTCommunicationType.MODEM;
                     break;
                 case 2:
-                    device.CommunicationType = TTCommunicationType.FLASH;
+                    device.CommunicationType = TTCommunicationType.USB;
                     break;
                 case 3:
-                    device.CommunicationType = TTCommunicationType.IR;
+                    device.CommunicationType = TTCommunicationType.TCP;
                     break;
                 case 4:
-                    device.CommunicationType = TTCommunicationType.BLUETOOTH;
+                    device.CommunicationType = TTCommunicationType.AJAXRS232;
                     break;
             }
 
@@ -874,8 +874,8 @@ namespace ReadWrite
                 Disconnect();                
             }
             catch { }
-            // Only VALID counts as connected. Every other status gives false.
-            return (device.Connect(connectionProperties) == Medias.CommunicationStatus.VALID);
+            // Only OK counts as connected. Every other status gives false.
+            return (device.Connect(connectionProperties) == Medias.CommunicationStatus.OK);
         }
 
         // implement at the beginning... not used now...
