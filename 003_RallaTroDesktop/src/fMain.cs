@@ -57,7 +57,11 @@ namespace RallaTro.Desktop
             welcome.Progress();
             // Closing the language dialog without a choice exits the application.
             if (!languageSelected)
+            {
+                CanStart = false;
                 Application.Exit();
+                return;
+            }
 
             Translate();
             DisplayVersion();

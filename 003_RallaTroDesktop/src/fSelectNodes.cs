@@ -78,7 +78,7 @@ namespace RallaTro.Desktop {
 					cblNodes.SetItemChecked( i, cbAll.Checked );
 			} else {
 				for ( int i = 0; i < cblNodes.SelectedItems.Count; i++ )
-					cblNodes.SetItemChecked( i, cbAll.Checked );
+					cblNodes.SetItemChecked( cblNodes.SelectedIndices[i], cbAll.Checked );
 			}
 		}
 		#endregion

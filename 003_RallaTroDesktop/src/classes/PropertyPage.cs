@@ -220,8 +220,8 @@ namespace RallaTro.Desktop.classes
         {
             TreeNode node = this.node;
             // Climbs to the ancestor one level below the top node, whose element holds the
-            // UniqueGroups. this.node needs a parent, otherwise Parent.Parent throws.
-            while (node.Parent.Parent != null)
+            // UniqueGroups; the root node is its own.
+            while (node.Parent != null && node.Parent.Parent != null)
             {
                 node = node.Parent;
             }

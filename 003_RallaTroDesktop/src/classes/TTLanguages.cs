@@ -21,7 +21,8 @@ namespace RallaTro.Desktop.classes
             ShortName = node.Attributes["SHORTNAME"].Value;
             LongName = node.Attributes["LONGNAME"].Value;
             string iconFileName = Path.GetDirectoryName(Application.ExecutablePath) + @"\images\languages\" + node.Attributes["ICON"].Value;
-            Icon = new Bitmap(iconFileName);
+            // Read through File, so that the path's backslashes also resolve under Mono.
+            Icon = new Bitmap(new MemoryStream(File.ReadAllBytes(iconFileName)));
             // Only a DEFAULT value of exactly "1" marks the default; a missing attribute means not
             // default.
             Default = (node.Attributes["DEFAULT"] != null && node.Attributes["DEFAULT"].Value == "1");

@@ -870,7 +870,7 @@ namespace RallaTro.Desktop.classes
 				TreeNode tn = tp.Parent;
 				tp.Remove();
 			} else {
-				MessageBox.Show( "CANNOTDEL" );
+				MessageBox.Show( Translations.Translate( "CANNOTDEL" ) );
 			}
 		}
 
