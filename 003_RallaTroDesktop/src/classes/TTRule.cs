@@ -113,9 +113,9 @@ namespace RallaTro.Desktop.classes {
 			dayVal = dayProp.GetText();
 
 			try {
-				// Builds text such as "31.12.2020"; Convert.ToDateTime parses it with the current
+				// Builds text such as "31.12.2020" and reads it as day.month.year whatever the
 				// culture.
-				Convert.ToDateTime( dayVal + "." + monthVal + "." + yearVal );
+				DateTime.ParseExact( dayVal + "." + monthVal + "." + yearVal, "d.M.yyyy", System.Globalization.CultureInfo.InvariantCulture );
 			}
 			catch {
 				return errMsg;
