@@ -19,7 +19,7 @@ namespace Devices
         RLINE = 0xC5,
         PAROL = 0xC8,
         SET_BRIGHTNESS = 0x8A,
-        TIME = 0xCA
+        TIME = 0xC0
     }
 
     //AVA класс устройства  
