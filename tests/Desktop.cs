@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using RallaTro.Desktop;
+using RallaTro.Desktop.classes;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    // Drives the program as a user does: its windows, menus and the modal boxes they open.
+    static class Desktop
+    {
+        const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        public static T Get<T>(object o, string name)
+        {
+            Type t = o as Type ?? o.GetType();
+            object target = o is Type ? null : o;
+            FieldInfo f = t.GetField(name, All);
+            return (T)(f != null ? f.GetValue(target) : t.GetProperty(name, All).GetValue(target));
+        }
+
+        public static object Call(object o, string name, params object[] args)
+        {
+            Type t = o as Type ?? o.GetType();
+            return t.GetMethod(name, All).Invoke(o is Type ? null : o, args);
+        }
+
+        public static RegistryKey Settings()
+        {
+            return Registry.CurrentUser.CreateSubKey("Software").CreateSubKey("PROSTE");
+        }
+
+        // The main window as Program starts it, in English, shown.
+        public static fMain Start(params string[] args)
+        {
+            Settings().SetValue("AutoUpdate", "0");
+            TTLanguages.SetSelectedLanguage("EN");
+            var main = new fMain(args);
+            Assert.True(main.CanStart);
+            main.Show();
+            Application.DoEvents();
+            return main;
+        }
+
+        public static void Close(fMain main, params DialogResult[] answers)
+        {
+            Answer(() => main.Close(), answers);
+            main.Dispose();
+        }
+
+        public static TreeView Tree(fMain main) { return Get<TreeView>(main, "tvNetwork"); }
+
+        public static TTTreeElement Element(TreeNode node) { return (TTTreeElement)node.Tag; }
+
+        // Runs an action; each modal window that opens meanwhile is answered in turn (Cancel when
+        // the answers run out). Returns the text of each: a message box's message, else the caption.
+        public static List<string> Answer(Action action, params DialogResult[] answers)
+        {
+            var seen = new List<string>();
+            int next = 0;
+            var timer = new Timer { Interval = 30 };
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    if (form.Modal && form.Visible && form.DialogResult == DialogResult.None)
+                    {
+                        FieldInfo text = form.GetType().GetField("msgbox_text", All);
+                        seen.Add(text != null ? (string)text.GetValue(form) : form.Text);
+                        DialogResult answer = next < answers.Length ? answers[next++] : DialogResult.Cancel;
+                        if (answer == DialogResult.OK && form.AcceptButton != null) form.AcceptButton.PerformClick();
+                        else form.DialogResult = answer;
+                    }
+            };
+            timer.Start();
+            try { action(); }
+            finally { timer.Stop(); timer.Dispose(); }
+            return seen;
+        }
+
+        // Opens a node's context menu and clicks the item at the path of texts.
+        public static List<string> Menu(TreeNode node, string[] path, params DialogResult[] answers)
+        {
+            ContextMenuStrip menu = node.ContextMenuStrip;
+            Call(Element(node), "menu_Opening", menu, new CancelEventArgs());
+            ToolStripItemCollection items = menu.Items;
+            ToolStripMenuItem item = null;
+            foreach (string text in path)
+            {
+                item = items.OfType<ToolStripMenuItem>().First(i => i.Text == text);
+                items = item.DropDownItems;
+            }
+            return Answer(() => item.PerformClick(), answers);
+        }
+
+        public static bool HasMenu(TreeNode node, string text)
+        {
+            Call(Element(node), "menu_Opening", node.ContextMenuStrip, new CancelEventArgs());
+            return node.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Any(i => i.Text == text);
+        }
+
+        public static TTPropertyPage Page(fMain main)
+        {
+            return (TTPropertyPage)Get<TabControl>(main, "tcProperties").TabPages[0].Tag;
+        }
+
+        public static void Select(fMain main, TreeNode node, params DialogResult[] answers)
+        {
+            Answer(() => Tree(main).SelectedNode = node, answers);
+        }
+
+        // A new panel of the given type under the root, as the root's Add menu makes it.
+        public static TreeNode AddPanel(fMain main, string name)
+        {
+            TreeNode root = Tree(main).Nodes[0];
+            Menu(root, new[] { "Add", name });
+            return root.Nodes[root.Nodes.Count - 1];
+        }
+
+        public static Control Editor(TTProperty property)
+        {
+            return Get<Control>(property, "_element");
+        }
+    }
+}
