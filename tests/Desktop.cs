@@ -64,17 +64,21 @@ namespace Tests
         public static List<string> Answer(Action action, params DialogResult[] answers)
         {
             var seen = new List<string>();
+            var answered = new HashSet<Form>();
             int next = 0;
             var timer = new Timer { Interval = 30 };
             timer.Tick += delegate
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                    if (form.Modal && form.Visible && form.DialogResult == DialogResult.None)
+                    if (form.Modal && form.Visible)
                     {
+                        // A window still open after its answer is cancelled.
+                        if (!answered.Add(form)) { form.DialogResult = DialogResult.Cancel; continue; }
                         FieldInfo text = form.GetType().GetField("msgbox_text", All);
                         seen.Add(text != null ? (string)text.GetValue(form) : form.Text);
                         DialogResult answer = next < answers.Length ? answers[next++] : DialogResult.Cancel;
-                        if (answer == DialogResult.OK && form.AcceptButton != null) form.AcceptButton.PerformClick();
+                        Button ok = answer == DialogResult.OK ? Buttons(form).FirstOrDefault(b => b.Text == "OK" || b.Text == "Open" || b.Text == "Save") : null;
+                        if (ok != null) ok.PerformClick();
                         else form.DialogResult = answer;
                     }
             };
@@ -82,6 +86,15 @@ namespace Tests
             try { action(); }
             finally { timer.Stop(); timer.Dispose(); }
             return seen;
+        }
+
+        static IEnumerable<Button> Buttons(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is Button) yield return (Button)c;
+                foreach (Button b in Buttons(c)) yield return b;
+            }
         }
 
         // Opens a node's context menu and clicks the item at the path of texts.
