@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using RallaTro.Desktop;
@@ -65,6 +66,7 @@ namespace Tests
         {
             var seen = new List<string>();
             var answered = new HashSet<Form>();
+            var shown = new Dictionary<Form, int>();
             int next = 0;
             var timer = new Timer { Interval = 30 };
             timer.Tick += delegate
@@ -72,13 +74,19 @@ namespace Tests
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                     if (form.Modal && form.Visible)
                     {
-                        // A window still open after its answer is cancelled.
+                        // A window is answered once it has shown what it shows; one still open after its answer is cancelled.
+                        int ticks;
+                        shown[form] = ticks = shown.ContainsKey(form) ? shown[form] + 1 : 1;
+                        // There is no window manager here to activate a new window, so the activation comes from here.
+                        if (ticks == 1) form.GetType().GetMethod("OnActivated", All).Invoke(form, new object[] { EventArgs.Empty });
+                        if (ticks < 3) continue;
                         if (!answered.Add(form)) { form.DialogResult = DialogResult.Cancel; continue; }
                         FieldInfo text = form.GetType().GetField("msgbox_text", All);
-                        seen.Add(text != null ? (string)text.GetValue(form) : form.Text);
+                        seen.Add(text != null ? (string)text.GetValue(form) : form.Text + Content(form));
                         DialogResult answer = next < answers.Length ? answers[next++] : DialogResult.Cancel;
                         Button ok = answer == DialogResult.OK ? Buttons(form).FirstOrDefault(b => b.Text == "OK" || b.Text == "Open" || b.Text == "Save") : null;
-                        if (ok != null) ok.PerformClick();
+                        // Clicked from the message loop, not from this tick, so that the windows it opens are answered too.
+                        if (ok != null) form.BeginInvoke((Action)ok.PerformClick);
                         else form.DialogResult = answer;
                     }
             };
@@ -86,6 +94,21 @@ namespace Tests
             try { action(); }
             finally { timer.Stop(); timer.Dispose(); }
             return seen;
+        }
+
+        // What a window lists: its multi-line boxes and list rows, a line each.
+        static string Content(Control parent)
+        {
+            var lines = new StringBuilder();
+            foreach (Control c in parent.Controls)
+            {
+                if (c is TextBox && ((TextBox)c).Multiline) lines.Append("\n" + c.Text.TrimEnd());
+                if (c is ListView)
+                    foreach (ListViewItem item in ((ListView)c).Items)
+                        lines.Append("\n" + string.Join("|", item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text)));
+                lines.Append(Content(c));
+            }
+            return lines.ToString();
         }
 
         static IEnumerable<Button> Buttons(Control parent)

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using RallaTro.Desktop;
 using RallaTro.Desktop.classes;
@@ -31,7 +32,7 @@ namespace Tests
         {
             Desktop.Settings().DeleteValue("Language", false);
             fMain main = null;
-            Assert.Equal(new[] { "Language" }, Desktop.Answer(() => main = new fMain(new string[0]), DialogResult.Cancel));
+            Assert.StartsWith("Language\nEnglish\nРусский", Desktop.Answer(() => main = new fMain(new string[0]), DialogResult.Cancel).Single());
             Assert.False(main.CanStart);
 
             Assert.Single(Desktop.Answer(() => main = new fMain(new string[0]), DialogResult.OK));

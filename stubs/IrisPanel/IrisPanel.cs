@@ -1,7 +1,7 @@
 // Stand-in for an IRIS alarm panel (a device), for the TCP link and, through stubs/Dll_USB.c, the
 // USB link. It keeps a 64 KiB memory and an event log while it runs and answers the frames the
 // files in configuration/IRIS/readwrite send, each [length-3][command][...]:
-//   10 login   [PIN as TEXT2BYTES digits]        -> [03][10][00 accepted | 01 refused][00 00 00]
+//   10 login   [00][PIN as TEXT2BYTES makes it]        -> [03][10][00 accepted | 01 refused][00 00 00]
 //   01 read    [addr hi][addr lo][count]         -> [count+3][01][addr hi][addr lo][count][00][data]
 //   02 write   [addr hi][addr lo][count][data]   -> [03][02][addr hi][addr lo][count][00]
 //   03 clock   [year hi][year lo][mo][d][h][mi][s] -> [03][03][00 00 00 00]
@@ -106,7 +106,7 @@ namespace IrisPanel
         {
             // The PIN arrives as TEXT2BYTES made it: [0][digit] for each character of its UTF-16 hex.
             StringBuilder hex = new StringBuilder();
-            for (int i = 3; i < frame.Length; i += 2)
+            for (int i = 4; i < frame.Length; i += 2)
                 hex.Append(frame[i]);
             byte[] pin = new byte[8];
             for (int i = 0; i + 1 < hex.Length && i / 2 < pin.Length; i += 2)
