@@ -102,7 +102,7 @@ namespace Tests
             var lines = new StringBuilder();
             foreach (Control c in parent.Controls)
             {
-                if (c is TextBox && ((TextBox)c).Multiline) lines.Append("\n" + c.Text.TrimEnd());
+                if (c is TextBox && ((TextBox)c).Multiline || c is Label) lines.Append("\n" + c.Text.TrimEnd());
                 if (c is ListView)
                     foreach (ListViewItem item in ((ListView)c).Items)
                         lines.Append("\n" + string.Join("|", item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text)));
