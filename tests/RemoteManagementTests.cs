@@ -46,10 +46,9 @@ namespace Tests
             var form = new fCA62SEArmDisarm();
             form.Show();
             Button disarm = form.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First(b => b.Text == "Disarm");
-            var shown = Answer(() => disarm.PerformClick(), DialogResult.OK, DialogResult.OK, DialogResult.OK);
+            var shown = Answer(() => disarm.PerformClick(), DialogResult.OK, DialogResult.OK);
             Assert.StartsWith("Communication", shown[0]);
-            Assert.Equal("Cannot connect to the panel.", shown[1]);
-            Assert.Equal("The panel did not carry out the command.", shown[2]);
+            Assert.Equal("Cannot connect to the panel.", shown.Last());
             Assert.Contains("TYPE=\"RS232\"", form.CommSettings);
             form.Close();
             Close(main, DialogResult.No);

@@ -38,6 +38,7 @@ namespace RallaTro.Desktop
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(360, 200);
+            Text = Translations.Translate("PARAMETERS");
         }
 
         public void DisplayParams(string xml)

@@ -20,6 +20,7 @@ namespace RallaTro.Desktop
             lvLog.View = View.Details;
             lvLog.FullRowSelect = true;
             lvLog.GridLines = true;
+            lvLog.HeaderStyle = ColumnHeaderStyle.None;
             lvLog.Dock = DockStyle.Fill;
             Button bClose = new Button();
             bClose.Text = Translations.Translate("CLOSE");
@@ -49,6 +50,7 @@ namespace RallaTro.Desktop
                 }
                 if (cells.Count > 0) lvLog.Items.Add(item);
             }
+            lvLog.AutoResizeColumns(ColumnHeaderAutoResizeStyle.ColumnContent);
         }
     }
 }

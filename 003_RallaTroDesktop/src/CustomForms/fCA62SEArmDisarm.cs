@@ -142,12 +142,9 @@ namespace RallaTro.Desktop.CustomForms
 
         private void Execute(CommandType type)
         {
-            byte[] reply = null;
-            try
-            {
-                if (Connect())
-                    reply = device.SendCommand(CommandBytes(type, (byte)nuZone.Value));
-            }
+            if (!Connect()) return;
+            byte[] reply;
+            try { reply = device.SendCommand(CommandBytes(type, (byte)nuZone.Value)); }
             catch (Exception) { reply = null; }
             HardwareCommunicationData data = ReadReply(type, reply);
             if (data == null)
