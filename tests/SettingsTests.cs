@@ -19,7 +19,7 @@ namespace Tests
             string dir = Path.Combine(Path.GetTempPath(), "update" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "prosteupdate.xml"), "<PROSTEUPDATEINFO VERSION=\"" + version + "\" DOWNLOADURL=\"http://127.0.0.1:8765/download.html\"/>");
-            var server = Process.Start(new ProcessStartInfo("python3", "-m http.server 8765 --bind 127.0.0.1 --directory " + dir) { UseShellExecute = false, RedirectStandardError = true });
+            var server = Process.Start(new ProcessStartInfo("python3", "-m http.server 8765 --bind 127.0.0.1 --directory " + dir) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
             for (int i = 0; i < 100; i++)
             {
                 try { new TcpClient("127.0.0.1", 8765).Close(); break; }

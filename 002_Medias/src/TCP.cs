@@ -47,7 +47,10 @@ namespace Medias
 				return CommunicationStatus.COMMONERROR;
 			}
 			else
+			{
+				isConnected = true;
 				return CommunicationStatus.OK;
+			}
 		}
 
 
