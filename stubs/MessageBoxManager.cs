@@ -31,14 +31,15 @@ namespace RallaTro.Desktop
                             c.Text = Caption((Button)c);
         }
 
+        // The box's own buttons still carry their English captions, which tell which button each is.
         static string Caption(Button button)
         {
-            switch (button.DialogResult)
+            switch (button.Text.Replace("&", ""))
             {
-                case DialogResult.OK: return OK;
-                case DialogResult.Cancel: return Cancel;
-                case DialogResult.Yes: return Yes;
-                case DialogResult.No: return No;
+                case "OK": return OK;
+                case "Cancel": return Cancel;
+                case "Yes": return Yes;
+                case "No": return No;
             }
             return button.Text;
         }
