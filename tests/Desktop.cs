@@ -17,20 +17,17 @@ namespace Tests
     // Drives the program as a user does: its windows, menus and the modal boxes they open.
     static class Desktop
     {
-        const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+        const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
         public static T Get<T>(object o, string name)
         {
-            Type t = o as Type ?? o.GetType();
-            object target = o is Type ? null : o;
-            FieldInfo f = t.GetField(name, All);
-            return (T)(f != null ? f.GetValue(target) : t.GetProperty(name, All).GetValue(target));
+            FieldInfo f = o.GetType().GetField(name, All);
+            return (T)(f != null ? f.GetValue(o) : o.GetType().GetProperty(name, All).GetValue(o));
         }
 
         public static object Call(object o, string name, params object[] args)
         {
-            Type t = o as Type ?? o.GetType();
-            return t.GetMethod(name, All).Invoke(o is Type ? null : o, args);
+            return o.GetType().GetMethod(name, All).Invoke(o, args);
         }
 
         public static RegistryKey Settings()

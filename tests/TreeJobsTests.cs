@@ -61,7 +61,7 @@ namespace Tests
             var shown = Menu(zones.Nodes[0], new[] { "Delete" }, OK);
             Assert.StartsWith("This element cannot be deleted", shown.Single());
             Assert.Single(zones.Nodes);
-            Assert.False(HasMenu(zones.Parent.Nodes.Count > 0 ? zones : zones, "Delete"));
+            Assert.False(HasMenu(zones, "Delete"));
             Close(main, No);
         }
 
