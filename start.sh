@@ -10,3 +10,6 @@ python3 -m http.server 8765 --bind 127.0.0.1 --directory stubs/update >/dev/null
 trap 'kill $panel $update 2>/dev/null' EXIT
 cd 003_RallaTroDesktop/bin/Debug/net48
 MONO_IOMAP=all mono RallaTro.Desktop.exe "$@"
+# Language restarts the program (Application.Restart) as a new process in this process group:
+# the stand-ins stay until the last one ends.
+while pgrep -g $(ps -o pgid= $$) -f RallaTro.Desktop.exe >/dev/null; do sleep 1; done

@@ -64,6 +64,7 @@ namespace Tests
         public void DownloadReplacesTheElementWithWhatThePanelHolds()
         {
             Store(0, Encoding.Unicode.GetBytes("Lobby"));
+            Store(0x106, Encoding.Unicode.GetBytes("587"));
             Store(0x200, 0x0B, 0x01, 0x05);
             TreeNode before = iris;
             Assert.Equal("Download finished.", Run("Download", OK).Last());
@@ -76,6 +77,13 @@ namespace Tests
             Assert.Equal("IRIS_S1251E", Element(loop.Nodes[0]).ID);
             Assert.Equal("05", Element(loop.Nodes[0]).GetElementByID("Zone").GetStringData());
             Assert.Equal(Element(before).CommSettings, Element(read).CommSettings);
+
+            // The fixed-length text fields show the text alone, and their pages apply again unchanged.
+            Select(main, read);
+            Assert.Equal("Lobby", Editor(Page(main).GetPropertyById("PanelName")).Text);
+            Assert.Empty(Answer(() => Call(main, "bPropSave_Click", null, EventArgs.Empty)));
+            Select(main, read.Nodes[1]);
+            Assert.Empty(Answer(() => Call(main, "bPropSave_Click", null, EventArgs.Empty)));
         }
 
         [Fact]
@@ -94,8 +102,10 @@ namespace Tests
             Assert.Equal(Encoding.Unicode.GetBytes("Upstairs"), Memory(0, 16));
             Assert.Equal(9, Memory(0x308, 1)[0]);
 
-            // The panel now holds the installer code of the tree.
+            // The panel now holds the installer code of the tree, and all of the tree but what only the panel reports.
             Assert.Equal("ERROR!!!", Run("Download", OK).Last());
+            AccessCode("1111");
+            Assert.Equal("Comparison results\nDifferent value: IRIS/Firmware version", Run("Verify", OK).Last());
             AccessCode("1111");
             Assert.Equal("Download finished.", Run("Download", OK).Last());
             AccessCode("1111");

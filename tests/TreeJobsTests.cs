@@ -15,7 +15,8 @@ namespace Tests
         static readonly DialogResult Yes = DialogResult.Yes, No = DialogResult.No, OK = DialogResult.OK, Cancel = DialogResult.Cancel;
 
         static string Hex(TreeNode node, string id) { return Element(node).GetElementByID(id).GetStringData(); }
-        static string Utf16(string text) { return BitConverter.ToString(Encoding.Unicode.GetBytes(text)).Replace("-", ""); }
+        // The panel name as the panel holds it: UTF-16, padded with NULs to its 16 characters.
+        static string Utf16(string text) { return BitConverter.ToString(Encoding.Unicode.GetBytes(text.PadRight(16, '\0'))).Replace("-", ""); }
 
         static void SetText(fMain main, string id, string text) { Editor(Page(main).GetPropertyById(id)).Text = text; }
         static void SetNumber(fMain main, string id, int value) { ((NumericUpDown)Editor(Page(main).GetPropertyById(id))).Value = value; }
@@ -144,7 +145,7 @@ namespace Tests
             TTPropertyPage page = Page(main);
             var values = new System.Collections.Generic.Dictionary<string, byte[]>
             {
-                { "PanelName", Encoding.Unicode.GetBytes("Hall") }, { "Account", new byte[] { 0x34, 0x12 } }, { "RTC_YEAR", new byte[] { 0xE9, 0x07 } },
+                { "PanelName", Encoding.Unicode.GetBytes("Hall".PadRight(16, '\0')) }, { "Account", new byte[] { 0x34, 0x12 } }, { "RTC_YEAR", new byte[] { 0xE9, 0x07 } },
                 { "ReceiverIP", new byte[] { 10, 1, 2, 3 } }, { "ReportMode", new byte[] { 1 } }, { "AutoArmTime", new byte[] { 22, 30 } },
                 { "Flags", new byte[] { 0x05 } }, { "Volume", new byte[] { 7 } }, { "PhoneDigits", new byte[] { 1, 2, 3, 4, 5, 6 } },
                 { "Schedule", Enumerable.Range(0, 28).Select(i => (byte)(i % 24)).ToArray() }, { "Logo", new byte[] { 9, 8, 7 } },

@@ -79,12 +79,13 @@ namespace RallaTro.Desktop.classes {
 			textval.CopyTo( 0, CHvalue, 0, textval.Length );
 
 			System.Text.UnicodeEncoding unicode = new System.Text.UnicodeEncoding();
-			// UTF-16 little-endian, two bytes per character: "AB" becomes 4 bytes.
-			return unicode.GetBytes( textval );
+			// UTF-16 little-endian, padded with NULs to LENGTH characters: "AB" becomes 2 * LENGTH bytes.
+			return unicode.GetBytes( CHvalue );
 		}
 
 		public override void SetValue( byte[] value ) {
-			_element.Text = System.Text.Encoding.Unicode.GetString( value );
+			// The panel's fixed-length field comes back padded with NULs, which a text box keeps.
+			_element.Text = System.Text.Encoding.Unicode.GetString( value ).TrimEnd( '\0' );
 			this.NotChanged();
 		}
 
@@ -127,7 +128,7 @@ namespace RallaTro.Desktop.classes {
 			textval.CopyTo( 0, CHvalue, 0, textval.Length );
 
 			System.Text.UnicodeEncoding unicode = new System.Text.UnicodeEncoding();
-			return unicode.GetBytes( textval );
+			return unicode.GetBytes( CHvalue );
 		}
 	}
 }
