@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using HarmonyLib;
 using RallaTro.Desktop;
 using Xunit;
 using static Tests.Desktop;
@@ -80,12 +84,30 @@ namespace Tests
             Close(main);
         }
 
+        // Help.ShowHelp does nothing under Mono: in its place this keeps the file and topic the program hands it.
+        static readonly List<string[]> helpShown = new List<string[]>();
+        static void ShowHelp(string url, object parameter) { helpShown.Add(new[] { url, (string)parameter }); }
+
+        // The help last asked for is the topic in the file at the path, under the program's folder, and the file holds it.
+        static void AssertHelpShown(string topic, params string[] path)
+        {
+            string file = Path.GetFullPath(helpShown.Last()[0].Replace('\\', '/').Replace("//", "/"));
+            Assert.Equal(Path.Combine(new[] { Path.GetDirectoryName(Application.ExecutablePath) }.Concat(path).ToArray()), file);
+            Assert.Equal(topic, helpShown.Last()[1]);
+            Assert.Contains("/" + topic, Encoding.ASCII.GetString(File.ReadAllBytes(file)));
+        }
+
         [Fact]
         public void HelpIsAskedOfTheParentUpToTheRoot()
         {
+            new Harmony("tests.help").Patch(typeof(Help).GetMethod("ShowHelp", new[] { typeof(Control), typeof(string), typeof(HelpNavigator), typeof(object) }),
+                new HarmonyMethod(typeof(SettingsTests).GetMethod("ShowHelp", BindingFlags.NonPublic | BindingFlags.Static)));
             fMain main = Start();
             TreeNode iris = AddPanel(main, "IRIS");
             Assert.Empty(Menu(iris.Nodes[1], new[] { "Help" }));
+            AssertHelpShown("iris.html", "configuration", "IRIS", "help", "help.chm");
+            Call(main, "bHelp_Click", null, EventArgs.Empty);
+            AssertHelpShown("main.html", "help", "help.chm");
             Assert.Equal(new[] { "There is no help for this element." }, Menu(Tree(main).Nodes[0], new[] { "Help" }));
             Close(main, DialogResult.No);
         }
