@@ -125,12 +125,14 @@ namespace Tests
             string log = shown.Last();
             Assert.StartsWith("Log", log);
             Assert.Contains("Panel started", log);
-            Assert.Contains("Clock set", log);
-            Assert.Contains(DateTime.Now.ToString("yyyy-MM-dd"), log);
+            // The panel stamps each line with its own clock, from the time set on.
+            string set = log.Split('\n').Single(line => line.Contains("Clock set"));
+            DateTime stamp = DateTime.ParseExact(set.Substring(0, 19), "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+            Assert.InRange(stamp, DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
         }
 
         [Fact]
-        public void AWrongAccessCodeOrNoPanelEndsInTheErrorAndTheDialogStaysOpen()
+        public void AWrongAccessCodeOrNoPanelEndsInTheErrorAndKeepsTheTree()
         {
             Store(0xC0, Encoding.Unicode.GetBytes("1111"));
             AccessCode("9999");

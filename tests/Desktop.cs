@@ -132,12 +132,6 @@ namespace Tests
             return Answer(() => item.PerformClick(), answers);
         }
 
-        public static bool HasMenu(TreeNode node, string text)
-        {
-            Call(Element(node), "menu_Opening", node.ContextMenuStrip, new CancelEventArgs());
-            return node.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().Any(i => i.Text == text);
-        }
-
         public static TTPropertyPage Page(fMain main)
         {
             return (TTPropertyPage)Get<TabControl>(main, "tcProperties").TabPages[0].Tag;

@@ -82,7 +82,7 @@ namespace Tests
         {
             var device = new AVADevice();
             var link = TestLink.Attach(device);
-            link.Answer = c => TestLink.Hex("AA 04 " + ((byte)Command.TIME).ToString("X2") + " 01 02 03").Concat(Ava(0xC1, 9)).ToArray();
+            link.Answer = c => TestLink.Hex("AA 04 C0 01 02 03").Concat(Ava(0xC1, 9)).ToArray();
             Assert.Equal(Ava(0xC1, 9), device.SendCommand(new byte[] { 0x81 }));
         }
 
@@ -155,6 +155,7 @@ namespace Tests
             {
                 // [AA 55 len op page 00 offset count CRC AA 03]: answer 88 reads from memory, anything else with C9.
                 byte op = c[3], page = c[4], offset = c[6], count = c[7];
+                if (op == 0x89) Array.Copy(c, 8, memory, 256 * page + offset, count);
                 byte[] data = op == 0x88 ? memory.Skip(256 * page + offset).Take(count).ToArray() : new byte[] { 0 };
                 return Frame((byte)(op | 0x40), data);
             };
@@ -166,6 +167,11 @@ namespace Tests
             Assert.Equal(new byte[] { 0xC9 }, device.SendCommand(new byte[] { 0x89, 0x00, 0x10, 0x07, 0x08 }));
             Assert.Equal(new byte[] { 0x82, 0x07, 0x08 }, device.SendCommand(new byte[] { 0x88, 0x00, 0x10, 0x02 }));
             Assert.Equal(66, link.Sent.Count);
+
+            Array.Clear(memory, 0, memory.Length);
+            Assert.Equal(new byte[] { 0xC9 }, device.SendCommand(new byte[] { 0x69 }));
+            Assert.Equal(new byte[] { 0x07, 0x08 }, memory.Skip(0x10).Take(2).ToArray());
+            Assert.Equal(0x42, memory[0x105]);
         }
 
         // An AA 55 frame as Argus and CA62SE check it: AA 55 [data length - 1] [op] [data] [CRC hi lo] AA 03.

@@ -129,17 +129,21 @@ namespace Tests
             }
 
             string dir = element.BasePath + "readwrite\\";
-            var ops = new TTMemoryOperations(element.BasePath, Load(dir + element.ReadXml), Load(dir + element.WriteXml), null, Load(dir + element.TimeXml),
-                element.DeviceClass, new XmlDocument { InnerXml = "<MEDIACONFIGURATION TYPE='RS232'/>" }, 0,
-                new XmlDocument { InnerXml = "<ADDITIONALPARAMS><PARAM ID='PIN' VALUE='3100320033003400'/></ADDITIONALPARAMS>" });
             var panel = new Panel();
-            var link = TestLink.Attach((TTDevice)typeof(TTMemoryOperations).GetField("device", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ops));
-            var answer = (Func<byte[], byte[]>)Delegate.CreateDelegate(typeof(Func<byte[], byte[]>), panel, framing == "Aava" ? "Ava" : framing);
-            link.Answer = answer;
+            // Each job as the program runs it: its own engine and driver, linked to the same panel.
+            Func<TTMemoryOperations> job = () =>
+            {
+                var ops = new TTMemoryOperations(element.BasePath, Load(dir + element.ReadXml), Load(dir + element.WriteXml), null, Load(dir + element.TimeXml),
+                    element.DeviceClass, new XmlDocument { InnerXml = "<MEDIACONFIGURATION TYPE='RS232'/>" }, 0,
+                    new XmlDocument { InnerXml = "<ADDITIONALPARAMS><PARAM ID='PIN' VALUE='3100320033003400'/></ADDITIONALPARAMS>" });
+                var link = TestLink.Attach((TTDevice)typeof(TTMemoryOperations).GetField("device", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ops));
+                link.Answer = (Func<byte[], byte[]>)Delegate.CreateDelegate(typeof(Func<byte[], byte[]>), panel, framing == "Aava" ? "Ava" : framing);
+                return ops;
+            };
 
             var tree = new XmlDocument { InnerXml = TTObjectFactory.GetTreeXml(element.treeNode).OuterXml };
-            Assert.True(ops.ProcessWriting(tree));
-            XmlDocument read = ops.ProcessReading();
+            Assert.True(job().ProcessWriting(tree));
+            XmlDocument read = job().ProcessReading();
             TreeNode loaded = TTObjectFactory.LoadTreeXml(read.OuterXml);
             TreeNode loadedLast = loaded;
             while (loadedLast.Nodes.Count > 0) loadedLast = loadedLast.Nodes[loadedLast.Nodes.Count - 1];
@@ -151,7 +155,7 @@ namespace Tests
             }
 
             int before = panel.Ops.Count;
-            Assert.True(ops.ProcessTime(new XmlDocument()));
+            Assert.True(job().ProcessTime(new XmlDocument()));
             Assert.Equal(clock, panel.Ops.Skip(before).Last());
             root.Nodes.Remove(element.treeNode);
         }

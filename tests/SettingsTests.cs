@@ -74,7 +74,9 @@ namespace Tests
             Assert.True((bool)Call(main, "AutoUpdate"));
             foreach (bool on in new[] { false, true })
             {
-                Answer(() => Call(main, "bSettings_Click", null, EventArgs.Empty), DialogResult.Cancel);
+                // The toolbar opens the dialog; cancelled, it leaves the setting as it was.
+                Assert.Equal(new[] { "Settings" }, Answer(() => Call(main, "bSettings_Click", null, EventArgs.Empty), DialogResult.Cancel));
+                Assert.Equal(!on, (bool)Call(main, "AutoUpdate"));
                 var dialog = new fSettings();
                 Assert.Equal(!on, Get<CheckBox>(dialog, "cbAutoUpdate").Checked);
                 Get<CheckBox>(dialog, "cbAutoUpdate").Checked = on;

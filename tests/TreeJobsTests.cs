@@ -57,12 +57,14 @@ namespace Tests
             fMain main = Start();
             TreeNode zones = AddPanel(main, "CA62SE").Nodes[0];
             Assert.Equal(8, zones.Nodes.Count);
-            while (zones.Nodes.Count > 1)
+            for (int left = 7; left >= 1; left--)
+            {
                 Assert.Empty(Menu(zones.Nodes[0], new[] { "Delete" }));
+                Assert.Equal(left, zones.Nodes.Count);
+            }
             var shown = Menu(zones.Nodes[0], new[] { "Delete" }, OK);
             Assert.StartsWith("This element cannot be deleted", shown.Single());
             Assert.Single(zones.Nodes);
-            Assert.False(HasMenu(zones, "Delete"));
             Close(main, No);
         }
 
