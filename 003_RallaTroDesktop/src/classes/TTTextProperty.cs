@@ -84,7 +84,7 @@ namespace RallaTro.Desktop.classes {
 		}
 
 		public override void SetValue( byte[] value ) {
-			// The panel's fixed-length field comes back padded with NULs, which a text box keeps.
+			// The fixed-length field comes back padded with NULs; the text box gets the text alone.
 			_element.Text = System.Text.Encoding.Unicode.GetString( value ).TrimEnd( '\0' );
 			this.NotChanged();
 		}
