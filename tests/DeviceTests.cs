@@ -55,6 +55,13 @@ namespace Tests
             byte[] cached = device.SendCommand(new byte[] { 0x88, 0x00, 0x00, 0x01, 0x02 });
             Assert.Single(link.Sent);
             Assert.Equal(new byte[] { 0x82, 0x02, 0x03 }, cached.Skip(3).Take(3).ToArray());
+
+            // A block the panel does not give is not loaded, and reading it is refused.
+            link.Answer = c => null;
+            device.InitBases("3");
+            Assert.Null(device.SendCommand(new byte[] { 0x88, 0x01, 0x00, 0x00, 0x01 }));
+            link.Answer = c => TestLink.Hex("AA 55 AA 03");
+            Assert.Null(device.SendCommand(new byte[] { 0x83 }));
         }
 
         [Fact]
@@ -75,6 +82,10 @@ namespace Tests
 
             link.Answer = c => { byte[] r = Ava(0xC1, 5); r[r.Length - 1]++; return r; };
             Assert.Null(device.SendCommand(new byte[] { 0x81 }));
+
+            // Two escaped AAs in a row are two data bytes, each counted once in the checksum.
+            link.Answer = c => TestLink.Hex("AA 03 C1 AA AA AA AA 18");
+            Assert.Equal(TestLink.Hex("AA 03 C1 AA AA 18"), device.SendCommand(new byte[] { 0x81 }));
         }
 
         [Fact]
@@ -109,6 +120,28 @@ namespace Tests
             int sent = link.Sent.Count;
             Assert.Same(read, device.SendCommand(new byte[] { 0x24 }));
             Assert.Equal(sent, link.Sent.Count);
+
+            // After a write the block is read from the panel again.
+            link.Answer = c => Ca40(0x25);
+            byte[] write = new byte[111];
+            write[0] = 0x25;
+            device.SendCommand(write);
+            block[43] = 0x06;
+            link.Answer = c => Ca40(block);
+            Assert.Equal(0x06, device.SendCommand(new byte[] { 0x24 })[34]);
+        }
+
+        [Fact]
+        public void CA40AndVEGA6LogsEndTheirTableWhenThePanelDoesNotAnswer()
+        {
+            foreach (string type in new[] { "CA40Device", "VEGA6Device" })
+            {
+                TTDevice device = TestLink.Create(type);
+                TestLink.Attach(device);
+                var log = new StringBuilder();
+                device.GetType().InvokeMember("CA40_LOG", System.Reflection.BindingFlags.InvokeMethod, null, null, new object[] { device, log });
+                Assert.EndsWith("</table>", log.ToString());
+            }
         }
 
         [Fact]
@@ -135,13 +168,16 @@ namespace Tests
         }
 
         [Fact]
-        public void IrisFillsTheLengthByteOfACommand()
+        public void IrisFillsTheLengthByteOfACommandAndRefusesALinkItHasNot()
         {
             TTDevice device = TestLink.Create("IRISDevice");
             var link = TestLink.Attach(device);
             link.Answer = c => new byte[] { 3, 0x02, 0, 0, 0, 0 };
             device.SendCommand(new byte[] { 0, 0x02, 0x00, 0x10, 2, 0xAB, 0xCD });
             Assert.Equal(4, link.Sent[0][0]);
+
+            device.CommunicationType = TTCommunicationType.RS232;
+            Assert.Equal(Medias.CommunicationStatus.COMMONERROR, device.Connect(new System.Xml.XmlDocument()));
         }
 
         [Fact]
@@ -172,6 +208,20 @@ namespace Tests
             Assert.Equal(new byte[] { 0xC9 }, device.SendCommand(new byte[] { 0x69 }));
             Assert.Equal(new byte[] { 0x07, 0x08 }, memory.Skip(0x10).Take(2).ToArray());
             Assert.Equal(0x42, memory[0x105]);
+
+            // A write before any read loads the memory first, so the rest goes back as the panel holds it.
+            var writer = new ArgusDevice();
+            TestLink.Attach(writer).Answer = link.Answer;
+            Assert.Equal(new byte[] { 0xC9 }, writer.SendCommand(new byte[] { 0x89, 0x00, 0x20, 0x09 }));
+            Assert.Equal(new byte[] { 0xC9 }, writer.SendCommand(new byte[] { 0x69 }));
+            Assert.Equal(new byte[] { 0x09, 0x42 }, new[] { memory[0x20], memory[0x105] });
+
+            // A chunk the panel does not answer fails the read, and the next read loads again.
+            int calls = 0;
+            var reader = new ArgusDevice();
+            TestLink.Attach(reader).Answer = c => ++calls == 3 ? null : link.Answer(c);
+            Assert.Null(reader.SendCommand(new byte[] { 0x88, 0x01, 0x05, 0x01 }));
+            Assert.Equal(new byte[] { 0x82, 0x42 }, reader.SendCommand(new byte[] { 0x88, 0x01, 0x05, 0x01 }));
         }
 
         // An AA 55 frame as Argus and CA62SE check it: AA 55 [data length - 1] [op] [data] [CRC hi lo] AA 03.
@@ -204,6 +254,32 @@ namespace Tests
         }
 
         [Fact]
+        public void TcpTakesAReplyThatComesInTwoSegments()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var panel = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (var socket = listener.AcceptSocket())
+                {
+                    socket.Receive(new byte[16]);
+                    socket.Send(new byte[] { 1, 2 });
+                    System.Threading.Thread.Sleep(10);
+                    socket.Send(new byte[] { 3 });
+                    socket.Receive(new byte[16]);
+                }
+            });
+            var tcp = new Medias.TCP();
+            var settings = new System.Xml.XmlDocument();
+            settings.LoadXml("<MEDIACONFIGURATION HOST='127.0.0.1' PORT='" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "'/>");
+            Assert.Equal(Medias.CommunicationStatus.OK, tcp.Connect(settings));
+            Assert.Equal(new byte[] { 1, 2, 3 }, tcp.SendCommand(new byte[] { 9 }, 40));
+            tcp.Disconnect();
+            panel.Wait(2000);
+            listener.Stop();
+        }
+
+        [Fact]
         public void ConversionPairsTheFilesUseGiveBackWhatTheyStore()
         {
             // Property values are hex; texts are UTF-16.
@@ -216,6 +292,11 @@ namespace Tests
             Assert.Equal("3400", RoundTrip(typeof(AVADevice), "BACKLIGHTOUT", "BACKLIGHTIN", "3400", 2));
             Assert.Equal("32003500", RoundTrip(typeof(AjaxDevice), "TEXT2INT", "INT2TEXT", "32003500", 4));
             Assert.Equal("E807", RoundTrip(TestLink.Create("IRISDevice").GetType(), "YEAR2BYTES", null, "e807", 2));
+
+            // Each byte is two digits, so 01 23 is "0123".
+            object[] hex = { new byte[] { 0x01, 0x23 }, 0, 2, "" };
+            TestLink.Create("IRISDevice").GetType().InvokeMember("BYTE2HEX", System.Reflection.BindingFlags.InvokeMethod, null, null, hex);
+            Assert.Equal("3000310032003300", hex[3]);
         }
 
         static string RoundTrip(Type device, string write, string read, string value, int length)

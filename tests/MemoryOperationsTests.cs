@@ -82,6 +82,12 @@ namespace Tests
             link.Answer = c => new byte[] { 0x01 };
             Assert.Null(ops.ProcessReading());
             Assert.Equal(2, link.Sent.Count);
+
+            // So does one refused inside an element, whose properties are then not read.
+            ops = Engine("<READ XMLVERSION='1'><ELEMENTS><ELEMENT ID='PANEL'><COMMANDS><COMMAND BYTES='01' OKBYTE='0' OKVALUE='00'/></COMMANDS>" +
+                "<PROPERTIES><PROPERTY ID='A' BYTE='0' LENGTH='1'/></PROPERTIES></ELEMENT></ELEMENTS></READ>", null, out link);
+            link.Answer = c => new byte[] { 0x01 };
+            Assert.Null(ops.ProcessReading());
         }
 
         [Fact]

@@ -47,7 +47,7 @@ namespace Devices
                     break;
                 default:
                     media = null;
-                    break;
+                    return CommunicationStatus.COMMONERROR;
             }
             RetryCount = 1;
             if (connectionProperties.LastChild.Attributes["RETRYCOUNT"] != null)
@@ -485,7 +485,7 @@ namespace Devices
             command = FormCommand(command);
             media.JustSendCommand(command, 100);
             if (Sent != null)
-                Sent(Sent, new EventArgs());
+                Sent(this, new EventArgs());
             // The loop only exits once a read yields something other than a bare time broadcast.
             // Each read waits up to 100 units of time.
             do
@@ -513,7 +513,7 @@ namespace Devices
         /// <summary>
         /// Builds the wire frame: a 0xAA start byte, a length byte, the payload, then a checksum.
         /// Any 0xAA after the start byte is sent twice, so a single 0xAA always marks a frame
-        /// start. For example, payload {0x10, 0xAA} becomes AA 02 10 AA AA 3C.
+        /// start. For example, payload {0x10, 0xAA} becomes AA 02 10 AA AA BC.
         /// </summary>
         private byte[] FormCommand(byte[] Command)
         {
@@ -541,8 +541,8 @@ namespace Devices
             // doubled 0xAA, so the sum matches the unescaped bytes.
             byte crcValue = GetCRC(arr);
             arr.Add(crcValue);
-            // The checksum byte itself is escaped too. RemoveAAs keeps the final byte, which
-            // undoes this doubling on receive.
+            // The checksum byte itself is escaped too. RemoveAAs turns the pair back into one
+            // byte on receive.
             if (crcValue == 0xAA)
                 arr.Add(crcValue);
             byte[] retVal = new byte[arr.Count];
@@ -561,26 +561,37 @@ namespace Devices
             else
             {
                 List<byte> data = new List<byte>();
-                for (int i = 0; i < buf.Length - 1; i++) data.Add(buf[i]);
+                // GetCRC steps over the duplicate after each 0xAA, so the doubling that RemoveAAs
+                // took off is put back for it.
+                for (int i = 0; i < buf.Length - 1; i++)
+                {
+                    data.Add(buf[i]);
+                    if (i > 0 && buf[i] == 0xAA) data.Add(buf[i]);
+                }
                 bool retVal = GetCRC(data) == buf[buf.Length - 1];
                 return retVal;
             }
         }
 
         /// <summary>
-        /// Undoes the doubling of 0xAA. In each AA AA pair the first byte is dropped, so AA AA
-        /// becomes AA. A lone 0xAA, such as the start byte, is kept because its follower differs.
-        /// The last byte is always kept.
+        /// Undoes the doubling of 0xAA. Each AA AA pair, taken from the left, becomes one AA, so
+        /// AA AA AA AA becomes AA AA, and the start byte followed by an escaped length AA AA
+        /// becomes AA AA. A lone 0xAA, such as the start byte, is kept because its follower differs.
         /// </summary>
         private byte[] RemoveAAs(byte[] cmd)
         {
             if (cmd == null)
                 return cmd;
             List<byte> result = new List<byte>();
-            for (int i = 0; i < cmd.Length - 1; i++)
-                if (!(cmd[i] == (byte)0xAA && cmd[i + 1] == (byte)0xAA))
-                    result.Add(cmd[i]);
-            result.Add(cmd[cmd.Length - 1]);
+            int i = 0;
+            for (; i < cmd.Length - 1; i++)
+            {
+                result.Add(cmd[i]);
+                if (cmd[i] == (byte)0xAA && cmd[i + 1] == (byte)0xAA)
+                    i++;
+            }
+            if (i < cmd.Length)
+                result.Add(cmd[i]);
             return result.ToArray();
         }
 

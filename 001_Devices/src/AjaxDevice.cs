@@ -39,7 +39,7 @@ namespace Devices
                     break;
                 default:
                     media = null;
-                    break;
+                    return CommunicationStatus.COMMONERROR;
             }
             // RetryCount defaults to 1 and is overridden by the RETRYCOUNT attribute if one is
             // present. A non-numeric value makes int.Parse throw before the media connects.
@@ -278,7 +278,7 @@ namespace Devices
             {
                 int pCount = result.Length;
                 if (__OnSent != null)
-                    __OnSent(__OnSent, new EventArgs());
+                    __OnSent(this, new EventArgs());
 
                 // The reply is copied into a new array before validation, so the caller doesn't
                 // hold the media's buffer.

@@ -69,7 +69,7 @@ namespace Devices {
 
                 default:
                     this.media = null;
-                    break;
+                    return Medias.CommunicationStatus.COMMONERROR;
             }
 
             this.RetryCount = 1;
@@ -162,6 +162,12 @@ namespace Devices {
                         command[3] = System.Convert.ToByte(32 * section);
                         command[4] = 32;
                         byte[] answer = SendInnerCommand(command, this.argusReadTimeout);
+                        // A failed chunk leaves no copy, so the next local access reads again.
+                        if (answer == null)
+                        {
+                            this.memorybase = null;
+                            return;
+                        }
                         // Reply data starts at index 4 of the unescaped frame, after AA 55, the
                         // length byte and the opcode.
                         System.Array.Copy(answer, 4, memorybase, base_adr, 32);
@@ -175,6 +181,11 @@ namespace Devices {
                         command[3] = System.Convert.ToByte(32 * section);
                         command[4] = System.Convert.ToByte(this.memorybase.Length - base_adr);
                         byte[] answer = SendInnerCommand(command, this.argusReadTimeout);
+                        if (answer == null)
+                        {
+                            this.memorybase = null;
+                            return;
+                        }
                         System.Array.Copy(answer, 4, memorybase, base_adr, this.memorybase.Length - base_adr);
                         return;
                     }
@@ -193,6 +204,8 @@ namespace Devices {
             // served from the copy.
             if (this.memorybase == null)
                 InitBase();
+            if (this.memorybase == null)
+                return null;
 
             int bas = command[1];
             int section = command[2];
@@ -258,7 +271,7 @@ namespace Devices {
             // Meddela att paketet skickats
             int bufsize = rxBuf.Length;
             if (this.onSent != null)
-                this.onSent(this.onSent, new System.EventArgs());
+                this.onSent(this, new System.EventArgs());
 
             byte[] answer;
 
@@ -290,8 +303,12 @@ namespace Devices {
             int section = command[2];
             int size = command[3];
 
+            // The local copy is loaded from the device first, so a write changes only its own
+            // bytes.
             if (this.memorybase == null)
-                this.memorybase = new byte[this.memoryBaseSize];
+                InitBase();
+            if (this.memorybase == null)
+                return null;
 
             // Everything from command[3] to the end is copied, starting at 256*base + offset. Only
             // the local copy changes; opcode 0x69 pushes it to the device.
@@ -313,7 +330,11 @@ namespace Devices {
             byte[] command = null;
             int basesCount = 1 + memoryBaseSize / 256;
             // Uses the same 32-byte chunking as InitBase, with opcode 0x89 and the longer write
-            // timeout. memorybase must already exist, from a read or a local write.
+            // timeout. Without a read or a local write first, the copy is loaded from the device.
+            if (this.memorybase == null)
+                InitBase();
+            if (this.memorybase == null)
+                return null;
             for (int bas = 0; bas < basesCount; bas++)
             {
                 for (int section = 0; section < 8; section++)
@@ -409,7 +430,7 @@ namespace Devices {
             {
                 this.media.SendCommand(buf, 700);
                 if (this.onSent != null)
-                    this.onSent(this.onSent, new System.EventArgs());
+                    this.onSent(this, new System.EventArgs());
                 return null;
                 }
             // skicka paket
@@ -424,7 +445,7 @@ namespace Devices {
             // Meddela att paketet skickats
             int bufsize = rxBuf.Length;
             if (this.onSent != null)
-                this.onSent(this.onSent, new System.EventArgs());
+                this.onSent(this, new System.EventArgs());
 
             byte[] answer;
 
@@ -454,6 +475,9 @@ namespace Devices {
         /// <returns></returns>
         private bool ValidAnswer(byte[] buf)
         {
+            // A frame has at least the 9 bytes of header, opcode, CRC and trailer.
+            if (buf.Length < 9)
+                return false;
             if (buf[0] != 170 || buf[1] != 85)
                 return false;
             if (buf[buf.Length - 2] != 170 || buf[buf.Length - 1] != 3)

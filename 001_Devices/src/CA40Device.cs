@@ -29,8 +29,8 @@ namespace Devices {
         }
 
         /// <summary>
-        /// Only RS232 gets a media object. Any other communication type leaves media null, so
-        /// subscribing to its events throws.
+        /// Only RS232 gets a media object. Any other communication type leaves media null and
+        /// fails.
         /// </summary>
         public override CommunicationStatus Connect(XmlDocument connectionProperties) {
             switch (CommunicationType) {
@@ -39,7 +39,7 @@ namespace Devices {
                     break;
                 default:
                     media = null;
-                    break;
+                    return CommunicationStatus.COMMONERROR;
             }
             media.OnConnected += this.MediaConnected;
             media.OnDisconnected += this.MediaDisconnected;
@@ -88,9 +88,8 @@ namespace Devices {
         /// </summary>
         public override byte[] SendCommand(byte[] command) {
             byte base2look = command[0];
-            // A cached command byte returns the stored reply without touching the line. A write
-            // never clears the cache, so a read of 0x24 after a 0x25 write still returns the older
-            // data.
+            // A cached command byte returns the stored reply without touching the line. A 0x25
+            // write drops the cached 0x24 reply, so the next read asks the panel again.
             if (bases.ContainsKey(base2look)) {
                 byte[] ret = bases[base2look];
                 return ret;
@@ -98,6 +97,7 @@ namespace Devices {
             // A 0x25 write is rebuilt into the panel's 77-byte memory layout before framing, so
             // the caller passes values in application field order.
             if (base2look == 0x25) {
+                bases.Remove(0x24);
                 command = PreformatTransmiterWriteArray(command);
             }
             // The framing order matters. The XOR byte is computed over the raw bytes, then
@@ -113,8 +113,7 @@ namespace Devices {
                 if (errorHandler != null) errorHandler("Response not valid", CommunicationStatus.COMMONERROR);
                 return null;
             } else {
-                // The sent handler is given itself as the sender, not this device.
-                if (sentHandler != null) sentHandler(sentHandler, new EventArgs());
+                if (sentHandler != null) sentHandler(this, new EventArgs());
                 result = RemoveControlBytes(result);
                 result = ReverseAsciiRepresentation(result);
                 if (!ValidAnswer(result)) {
@@ -526,8 +525,8 @@ namespace Devices {
 
         /// <summary>
         /// Writes the event history as an HTML table. It asks for the count with 0x17 0x1D, then
-        /// fetches each entry with 0x19 0x1D and an index, from the highest index down to 0. A null
-        /// reply throws here.
+        /// fetches each entry with 0x19 0x1D and an index, from the highest index down to 0. A
+        /// missing reply ends the table there.
         /// </summary>
         public static void CA40_LOG(TTDevice device, StringBuilder result) {
             result.Append("<table width=\"100%\">");
@@ -537,6 +536,10 @@ namespace Devices {
             cmd[0] = 0x17;
             cmd[1] = 0x1D;
             byte[] response = device.SendCommand(cmd);
+            if (response == null) {
+                result.Append("</table>");
+                return;
+            }
             // response[2] is the number of stored events. A count of 0 leaves num at -1, so no
             // rows are written.
             int num = Convert.ToInt16(response[2]);
@@ -548,6 +551,7 @@ namespace Devices {
                 cmd1[1] = 0x1D;
                 cmd1[2] = Convert.ToByte(num);
                 byte[] response1 = device.SendCommand(cmd1);
+                if (response1 == null) break;
                 result.Append(string.Format("<tr><td>{0}</td><td>{1}</td><td>{2}</td><td>{3}</td><td>{4}</td><td>{5}</td><td>{6}</td>",
                   EventCode(response1[2]), response1[3], response1[4], response1[6], response1[7], response1[8], response1[9]));
             }
@@ -688,13 +692,13 @@ namespace Devices {
         }
 
         /// <summary>
-        /// Hex digits are not zero-padded, so 0x0A and 0xA0 cannot be told apart in the result.
+        /// Two lowercase hex digits a byte, so 0x0A gives "0a".
         /// </summary>
         public static void BYTE2HEX(byte[] data, int bytePos, int length, ref string result) {
             string hexString = "";
             for (int i = bytePos; i < (bytePos + length); i++) {
                 byte aByte = Convert.ToByte(data[i]);
-                hexString += Convert.ToString(aByte, 16);
+                hexString += aByte.ToString("x2");
             }
             result = CommonFuncs.GetUnicodeValue(hexString);
         }

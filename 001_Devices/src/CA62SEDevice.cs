@@ -47,7 +47,7 @@ namespace Devices
 					break;
 				default:
 					media = null;
-					break;
+					return CommunicationStatus.COMMONERROR;
 			}
 			RetryCount = 1;
 			if(connectionProperties.LastChild.Attributes["RETRYCOUNT"] != null)
@@ -323,15 +323,18 @@ namespace Devices
 			string [] strs = bases.Split('|');
 			foreach(string str in strs)
 			{
-				InitBase(int.Parse(str));
+				// A block the panel did not give stops the loading, so later blocks keep their index.
+				if(!InitBase(int.Parse(str)))
+					return;
 			}
 		}
 		/// <summary>
 		/// Reads one memory block of the given size in 32-byte pieces and appends it to the cache;
 		/// its index is the cache count at call time, so blocks must be read in order. For example
-		/// size 70 gives two 32-byte reads, at offsets 0 and 32, and one 6-byte read at 64.
+		/// size 70 gives two 32-byte reads, at offsets 0 and 32, and one 6-byte read at 64. Returns
+		/// false, adding nothing, when a piece gets no valid reply.
 		/// </summary>
-		private void InitBase(int size)
+		private bool InitBase(int size)
 		{
 			byte [] command = null;
 			byte [] answer = new Byte[size];
@@ -349,6 +352,8 @@ namespace Devices
 				command[3] =  System.Convert.ToByte(32*l) ;
 				command[4] = 32 ;
 				base1 = this.SendInnerCommand(command);
+				if(base1 == null)
+					return false;
 				// Data in the reply starts at byte 4, after the AA 55 header, length and command
 				// bytes.
 				Array.Copy(base1, 4, answer, 32*l, 32);
@@ -360,8 +365,11 @@ namespace Devices
 			command[3] =  System.Convert.ToByte(32*i) ;
 			command[4] = System.Convert.ToByte(j) ;
 			base1 = this.SendInnerCommand(command);
+			if(base1 == null)
+				return false;
 			Array.Copy(base1, 4, answer, 32*i, j);
 			bases.Add(answer);
+			return true;
 		}
 		/// <summary>
 		/// Serves 0x88 reads from the cache: command[1] is the block, the second-to-last byte the
@@ -370,8 +378,9 @@ namespace Devices
 		/// </summary>
 		private byte [] GetFromBases(byte [] command)
 		{
-			if(	bases[command[1]] == null)
-				this.InitBase(command[1]);
+			// A block that InitBases did not load cannot be read, as its size is not known.
+			if(command[1] >= bases.Count)
+				return null;
 			int l = command[command.Length-1];
 			int position = command[command.Length-2];
 			byte [] answer = bases[command[1]];
@@ -422,7 +431,7 @@ namespace Devices
 			}
 			int l = answer.Length;
 			if(OnSent != null)
-				OnSent(OnSent, new EventArgs());
+				OnSent(this, new EventArgs());
 			byte [] answerPart = new byte[l];
 			Array.Copy(answer, 0, answerPart, 0, l);
 			answerPart =RemoveAAs(answerPart);
@@ -479,7 +488,7 @@ namespace Devices
 			int l = answer.Length;
 			
 			if(OnSent != null)
-				OnSent(OnSent, new EventArgs());
+				OnSent(this, new EventArgs());
 			byte [] answerPart = new byte[l];
 			Array.Copy(answer, 0, answerPart, 0, l);
 			answerPart =RemoveAAs(answerPart);
@@ -499,13 +508,15 @@ namespace Devices
 		/// </summary>
 		private bool ValidAnswer(byte [] buf)
 		{
+			// A frame has at least the 9 bytes of header, command, CRC and end mark.
+			if(buf.Length < 9)
+				return false;
 			if(buf[0] != 0xAA || buf[1] != 0x55)
 				return false;
 
 			if(buf[buf.Length-2] != 0xAA || buf[buf.Length-1] != 0x03)
 				return false;
 
-			// ToByte throws instead of returning false if a reply is shorter than nine bytes.
 			if(buf[2] != System.Convert.ToByte(buf.Length-8-1))
 				return false;
 			byte []temp = new byte[buf.Length-5];

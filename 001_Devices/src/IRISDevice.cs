@@ -19,7 +19,7 @@ namespace Devices
             {
                 case TTCommunicationType.USB: media = new IRIS_USB(); break;
                 case TTCommunicationType.TCP: media = new TCP();      break;
-                default: media = null; break;
+                default: media = null; return CommunicationStatus.COMMONERROR;
             }
 
             // Handlers are attached before Connect so that events raised while connecting are
@@ -60,8 +60,9 @@ namespace Devices
 
         public override void Disconnect()
         {
-            // Disconnect is only passed on when the media reports it is connected.
-            if (media.IsConnected) media.Disconnect();
+            // Disconnect is only passed on when there is a media and it reports it is connected.
+            if (media != null && media.IsConnected) media.Disconnect();
+            isConnected = false;
         }
         public override byte[] SendCommand(byte[] command)
         {
@@ -75,7 +76,7 @@ namespace Devices
                 return null;
             }
             int rsize = response.Length;
-            if (OnSent != null) OnSent(OnSent, new EventArgs());
+            if (OnSent != null) OnSent(this, new EventArgs());
             byte[] res = new byte[rsize];
             // res is a separate array from the one the media returned.
             Array.Copy(response, 0, res, 0, rsize);
@@ -187,10 +188,10 @@ namespace Devices
             for (int bc = bytePos; bc < (bytePos + length); bc++)
             {
                 byte data_byte = Convert.ToByte(data[bc]);
-                // Digits are lowercase and not zero-padded, so 0x05 gives "5" and 0x1A gives "1a".
-                // Each of those characters is then hex-encoded as UTF-16 by GetUnicodeValue, so
-                // {0x1A} ends as "31006100".
-                t += Convert.ToString(data_byte, 16);
+                // Two lowercase digits a byte, so 0x05 gives "05" and 0x1A gives "1a". Each of those
+                // characters is then hex-encoded as UTF-16 by GetUnicodeValue, so {0x1A} ends as
+                // "31006100".
+                t += data_byte.ToString("x2");
 
             }
             result = GetUnicodeValue(t);

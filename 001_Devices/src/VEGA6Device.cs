@@ -46,7 +46,7 @@ namespace Devices
                     break;
                 default:
                     this.media = null;
-                    break;
+                    return CommunicationStatus.COMMONERROR;
             }
             this.media.OnConnected += new EventHandler(MediaConnected);
             this.media.OnDisconnected += new EventHandler(MediaDisconnected);
@@ -122,6 +122,7 @@ namespace Devices
             // into the panel's 111-byte layout before the checksum is computed over it.
             if (code == 0x25)
             {// transmiter write
+                this.bases.Remove(0x24);
                 command = PreformatTransmiterWriteArray(command);
             }
             // The order matters. The XOR checksum is taken over the raw bytes, then everything,
@@ -148,7 +149,7 @@ namespace Devices
             #region prepare response for return
 
             if (this.OnSent != null)
-                this.OnSent(this.OnSent, new EventArgs());
+                this.OnSent(this, new EventArgs());
             // The reply is undone in the reverse order: frame bytes off, hex text back to bytes,
             // checksum checked, checksum removed.
             answer = RemoveControlBytes(answer);
@@ -669,6 +670,11 @@ namespace Devices
             command[0] = 0x17;
             command[1] = 0x1D;
             byte[] res = device.SendCommand(command);
+            if (res == null)
+            {
+                result.Append("</table>");
+                return;
+            }
             // Reply byte 2 is the number of stored events. Indexes run from 0 to count-1, so each
             // one fits in the single index byte sent below.
             int eventCntr = Convert.ToInt16(res[2]);
@@ -680,6 +686,8 @@ namespace Devices
                 cmdP[1] = 0x1D;
                 cmdP[2] = Convert.ToByte(eventCntr);
                 byte[] resP = device.SendCommand(cmdP);
+                if (resP == null)
+                    break;
                 result.Append(String.Format("<tr><td>{0}</td><td>{1}</td><td>{2}</td><td>{3}</td><td>{4}</td><td>{5}</td><td>{6}</td>",
                     EventCode(resP[2]), resP[3], resP[4], resP[6], resP[7], resP[8], resP[9]));
                 eventCntr--;
@@ -878,9 +886,8 @@ namespace Devices
             for (int i = bytePos; i < bytePos+length; i++)
             {
                 byte tmp = Convert.ToByte(data[i]);
-                // No zero padding here, so 0x05 becomes "5" and 0x15 becomes "15". The text length
-                // therefore depends on the values.
-                temp += Convert.ToString(tmp, 16);
+                // Two digits a byte, so 0x05 becomes "05" and 0x15 becomes "15".
+                temp += tmp.ToString("x2");
             }
             result = CommonFuncs.GetUnicodeValue(temp);
         }

@@ -49,8 +49,8 @@ namespace Medias
             Console.WriteLine();
         }
         /// <summary>
-        /// Runs on the serial port's event thread; a chunk shorter than 2 bytes is held in
-        /// midResult and joined to the next chunk before unwrapping.
+        /// Runs on the serial port's event thread; chunks are held in midResult and joined until
+        /// the frame is whole: its 4-byte header, then as many bytes as bytes 2 and 3 give.
         /// </summary>
         void port_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
@@ -59,8 +59,9 @@ namespace Medias
             byte[] dataBuffer = new byte[Len];
             Array.Copy(readBuffer, dataBuffer, Len);
 
-            // One byte alone cannot be checked by RemoveWrapper, so it waits for more data.
-            if (Len < 2)
+            byte[] joined = midResult == null ? dataBuffer : midResult.Concat(dataBuffer).ToArray();
+            // A frame whose header or payload has not all come in waits for more data.
+            if (joined.Length < 4 || joined.Length < 4 + BitConverter.ToInt16(joined, 2))
             {
                 var list1 = new List<byte>();
                 if (midResult != null)
@@ -178,7 +179,17 @@ namespace Medias
         public override void Disconnect()
         {
             if (port.IsOpen) port.Close();
+            isConnected = false;
             if (OnDisconnected != null) OnDisconnected(this, new EventArgs());
+        }
+
+        private void ClearResponces()
+        {
+            lock (Responces)
+            {
+                Responces.Clear();
+                midResult = null;
+            }
         }
 
 // Ожидание в сутаке ответа
@@ -193,7 +204,7 @@ namespace Medias
                 lock (Responces)
                 {
                     // A stack gives the newest reply first, so if several replies piled up the
-                    // older ones stay for later reads.
+                    // older ones stay until the next command is sent.
                     if (Responces.Count > 0)
                         ret = Responces.Pop();
                 }
@@ -212,6 +223,8 @@ namespace Medias
 
             byte[] vary;
 
+            // A reply that came after its command gave up belongs to no later command.
+            ClearResponces();
             try
             {
                 vary = PutWrapper(command);
@@ -257,6 +270,8 @@ namespace Medias
         {
             byte[] vary;
 
+            // A reply that came after its command gave up belongs to no later command.
+            ClearResponces();
             try
             {
                 vary = PutWrapper(command);
@@ -266,6 +281,7 @@ namespace Medias
             catch
             {
                 if (_OnError != null) _OnError("send", CommunicationStatus.COMMONERROR);
+                return;
             }
             if (OnSent != null) OnSent(this, new EventArgs());
         }

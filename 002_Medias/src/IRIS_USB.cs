@@ -9,11 +9,12 @@ namespace Medias
     {
         /// <summary>
         /// The native entry points are bound by their decorated C++ names, so the names must match
-        /// the DLL's exports exactly. The path is relative to the process working directory.
+        /// the DLL's exports exactly; "YA" in them marks the cdecl convention. The path is relative to the process working directory.
         /// </summary>
         [DllImport(@"./lib/Dll_USB.dll",
         EntryPoint = "?fWriteToAFP@@YAHHPAD@Z",
-        ExactSpelling = true)]
+        ExactSpelling = true,
+        CallingConvention = CallingConvention.Cdecl)]
         [SuppressUnmanagedCodeSecurityAttribute()]
         public static extern Int32 fWriteToAFP(Int32 Len, byte[] DataToSend);
 
@@ -21,7 +22,7 @@ namespace Medias
         [DllImport(@"./lib/Dll_USB.dll",
         EntryPoint = "?fReadFromAFP@@YAHHPAD@Z",
         ExactSpelling = true,
-        CallingConvention = CallingConvention.StdCall)]
+        CallingConvention = CallingConvention.Cdecl)]
         [SuppressUnmanagedCodeSecurityAttribute()]
         public static extern Int32 fReadFromAFP(Int32 Len, byte[] DataToSend);
     }

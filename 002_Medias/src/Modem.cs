@@ -165,6 +165,7 @@ namespace Medias
 
             Monitor.Enter(o);
             responce = "";
+            i__ = 0;
             Monitor.Exit(o);
             CommunicationStatus res = ConnectToPort(connectionProperties);
             if (res != CommunicationStatus.OK) return res;
@@ -194,6 +195,7 @@ namespace Medias
                 TimeSpan sp = end - start;
                 if (sp.TotalMilliseconds > Connect_TimeOut_mSec)
                 {
+                    port.Close();
                     res = CommunicationStatus.TIMEOUT;
                     break;
                 }
@@ -214,6 +216,7 @@ namespace Medias
                 System.Threading.Thread.Sleep(1000);
                 port.Close();
             }
+            isConnected = false;
             if (OnDisconnected != null) OnDisconnected(this, new EventArgs());
         }
         public string DisplayArray(byte[] buf)
@@ -260,6 +263,8 @@ namespace Medias
                 }
                 if (ReceiveByteCNT > 0)
                 {
+                    // No more than the buffer has room for; a full buffer ends the read below.
+                    ReceiveByteCNT = Math.Min(ReceiveByteCNT, RECEIVE_BUF_LEN - ReceiveInBufCNT);
                     port.Read(ReadBuffer, ReceiveInBufCNT, ReceiveByteCNT);
                     for (int i = ReceiveInBufCNT; i < ReceiveInBufCNT + ReceiveByteCNT; i++)
                     {

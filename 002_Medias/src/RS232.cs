@@ -167,6 +167,7 @@ namespace Medias
             // raised every time, even if nothing was open.
             if(port.IsOpen)
                 port.Close();
+            IsConnected = false;
             if (OnDisconnected != null)
                 OnDisconnected(this, new EventArgs());
         }
@@ -291,7 +292,7 @@ namespace Medias
         public override void JustSendCommand(byte[] command, int timeout)
         {            
             // The delay comes before the write, so timeout spaces this command from the previous
-            // one rather than waiting for a reply. OnSent is raised even when the write failed.
+            // one rather than waiting for a reply. OnSent is raised only when the write went out.
             System.Threading.Thread.Sleep(timeout);
             //Попытка записать данные
             try
@@ -302,6 +303,7 @@ namespace Medias
             {
                 if (OnError != null)
                     OnError("send", CommunicationStatus.COMMONERROR);
+                return;
             }
             if (OnSent != null)
                 OnSent(this, new EventArgs());

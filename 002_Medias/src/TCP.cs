@@ -37,6 +37,7 @@ namespace Medias
 			}
 			catch(Exception)
 			{
+				sock.Close();
 				if (_OnError != null) _OnError("Connection", CommunicationStatus.COMMONERROR);
 				return CommunicationStatus.COMMONERROR;
 			}
@@ -57,6 +58,8 @@ namespace Medias
 		public override void Disconnect()
 		{
 			sock.Disconnect(false);
+			sock.Close();
+			isConnected = false;
 			if(OnDisconnected != null)
 				OnDisconnected(this, new EventArgs());
 
@@ -72,8 +75,8 @@ namespace Medias
 		}
 
 		/// <summary>
-		/// Resends the command until some bytes come back; a reply longer than 4096 bytes is cut to
-		/// its first 4096, and the timeout argument is not used.
+		/// Resends the command until some bytes come back, then takes what follows within timeout
+		/// milliseconds of each piece; a reply longer than 4096 bytes is cut to its first 4096.
 		/// </summary>
 		public override byte[] SendCommand(byte[] command, int timeout)
 		{
@@ -87,6 +90,9 @@ namespace Medias
 				sock.Send(command, command.Length, SocketFlags.None);
 				recByteCNT = sock.Receive(buf);
 			}
+			// A reply split over several segments: the rest follows within the timeout.
+			while (recByteCNT < buf.Length && sock.Poll(timeout * 1000, SelectMode.SelectRead) && sock.Available > 0)
+				recByteCNT += sock.Receive(buf, recByteCNT, buf.Length - recByteCNT, SocketFlags.None);
 			if (OnSent != null)
 				OnSent(this, new EventArgs());
 			byte [] result = new byte[recByteCNT];

@@ -108,9 +108,10 @@ namespace ReadWrite
             }
             else //increment data
             {
-                // Without an operation, INC is added to the first byte of the range only, and the
-                // caller's array is changed in place. Byte arithmetic wraps silently, so 0xFF plus
-                // 1 gives 0x00.
+                // Without an operation, INC is added to the first byte of the range only, in a copy,
+                // so the answer and its saved response keep the panel's byte. Byte arithmetic wraps
+                // silently, so 0xFF plus 1 gives 0x00.
+                data = (byte[])data.Clone();
                 data[bytePos]+= Convert.ToByte(inc);
 
                 return ByteArray2Hex(data, bytePos, length);
@@ -484,7 +485,8 @@ namespace ReadWrite
 
         /// <summary>
         /// With destNode null this is the top level. The first included element becomes the
-        /// document root and is returned in place of an ELEMENTS wrapper.
+        /// document root and is returned in place of an ELEMENTS wrapper. Null when the device
+        /// refused a command.
         /// </summary>
         private XmlNode GetSubElelemnts(XmlNode srcRoot, XmlDocument destDoc, XmlNode destNode)
         {
@@ -523,6 +525,9 @@ namespace ReadWrite
                 // Commands run in document order. Saved responses from this element become
                 // available to the conditions of later and nested elements.
                 byte[] everything = this.ProcessCommands(nodeElement);
+                // A command the device refused fails the whole read.
+                if (everything == null && nodeElement.SelectSingleNode("COMMANDS/COMMAND") != null)
+                    return null;
 
                 //Add properties
                 AddProperties(nodeElement, nodeSublement, everything);
@@ -538,7 +543,12 @@ namespace ReadWrite
 
                 XmlNode elementnodes = nodeElement.SelectSingleNode("ELEMENTS");
                 if (elementnodes != null)
-                    nodeSublement.AppendChild(GetSubElelemnts(elementnodes, destDoc, nodeSublement));
+                {
+                    XmlNode subElements = GetSubElelemnts(elementnodes, destDoc, nodeSublement);
+                    if (subElements == null)
+                        return null;
+                    nodeSublement.AppendChild(subElements);
+                }
             }
             return subNodes;
         }
@@ -572,7 +582,10 @@ namespace ReadWrite
             XmlDocument document = new XmlDocument();
             // The root is the first ELEMENT passing its condition. If no element passes, the
             // ELEMENTS wrapper itself becomes the root.
-            document.AppendChild(GetSubElelemnts(readConfig.LastChild.SelectSingleNode("ELEMENTS"), document, null));
+            XmlNode root = GetSubElelemnts(readConfig.LastChild.SelectSingleNode("ELEMENTS"), document, null);
+            if (root == null)
+                return null;
+            document.AppendChild(root);
 
             this.ProcessPostOperations(0);
             return document;
