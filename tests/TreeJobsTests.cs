@@ -162,8 +162,19 @@ namespace Tests
             TreeNode loaded = TTObjectFactory.LoadTreeXml(xml);
             foreach (var v in values) Assert.Equal(v.Value, Element(loaded).GetElementByID(v.Key).data);
             Tree(main).Nodes[0].Nodes.Add(loaded);
-            Select(main, loaded);
-            foreach (var v in values) Assert.Equal(v.Value, Page(main).GetPropertyById(v.Key).GetValue());
+            // Under a culture whose time separator is a dot.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fi-FI");
+            try
+            {
+                Select(main, loaded);
+                foreach (var v in values) Assert.Equal(v.Value, Page(main).GetPropertyById(v.Key).GetValue());
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+
+            // A text longer than its LENGTH is kept whole.
+            Page(main).GetPropertyById("PanelName").SetValue(Encoding.Unicode.GetBytes(new string('x', 20)));
+            Assert.Equal(40, Page(main).GetPropertyById("PanelName").GetValue().Length);
             Close(main, No);
         }
 
@@ -205,12 +216,19 @@ namespace Tests
             Assert.Equal(new[] { "That peripheral slot has no such input." }, Apply(main));
             SetNumber(main, "P2", 4);
             Assert.Empty(Apply(main));
+            // The last slot is P1 = 4.
+            Menu(iris.Nodes[3].Nodes[3], new[] { "Change to", "Module 4 inputs, 4 relays" }, No);
+            Select(main, iris.Nodes[4].Nodes[0]);
+            SetNumber(main, "P1", 4);
+            Assert.Empty(Apply(main));
             Select(main, iris.Nodes[5].Nodes[0]);
             Editor(Page(main).GetPropertyById("Type")).Text = "Peripheral relay";
             SetNumber(main, "P1", 1);
             SetNumber(main, "P2", 6);
             Assert.Equal(new[] { "That peripheral slot has no such relay." }, Apply(main));
-            Discard(main);
+            SetNumber(main, "P1", 4);
+            SetNumber(main, "P2", 4);
+            Assert.Empty(Apply(main));
 
             TreeNode argus = AddPanel(main, "Argus");
             Select(main, argus);
@@ -276,6 +294,9 @@ namespace Tests
             Assert.Empty(Apply(main));
             Answer(() => Call(main, "bSelect_Click", null, EventArgs.Empty), OK);
             Assert.All(inputs.Nodes.Cast<TreeNode>(), n => Assert.Equal("03", Hex(n, "P2")));
+            // The root has no siblings to offer.
+            Select(main, Tree(main).Nodes[0]);
+            Assert.Empty(Answer(() => Call(main, "bSelect_Click", null, EventArgs.Empty)));
 
             Close(main, No);
         }
@@ -310,8 +331,17 @@ namespace Tests
             Assert.Empty(Tree(main).Nodes[0].Nodes);
             Answer(() => Call(main, "bLoad_Click", null, EventArgs.Empty), OK, Yes);
             Assert.Single(Tree(main).Nodes[0].Nodes);
+
+            // A file that is not a tree is refused, and Save still writes the loaded one.
+            string bad = file + ".TDF";
+            File.WriteAllText(bad, "not a tree");
+            Get<OpenFileDialog>(main, "odMain").FileName = bad;
+            Assert.Contains("The file is not correct.", Answer(() => Call(main, "bLoad_Click", null, EventArgs.Empty), No, OK, OK));
+            Answer(() => Call(main, "bSave_Click", null, EventArgs.Empty));
+            Assert.Equal("not a tree", File.ReadAllText(bad));
             Close(main, No);
             File.Delete(file);
+            File.Delete(bad);
         }
     }
 }

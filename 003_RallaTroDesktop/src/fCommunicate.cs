@@ -254,8 +254,7 @@ namespace RallaTro.Desktop
                     ddlMStopBits.Text = values.Attributes["STOPBITS"].Value;
                     nuMDataBits.Value = Convert.ToInt32(values.Attributes["DATABITS"].Value);
                     tbMNumber.Text = values.Attributes["MYNUMBER"].Value;
-                    // RETRYCOUNT is written by GetConnectionProperties but never read back here,
-                    // so loading a file keeps the current retry count.
+                    nuMRetry.Value = Convert.ToInt32(values.Attributes["RETRYCOUNT"].Value);
                     tbInitString.Text = values.Attributes["INITSTRING"].Value;
                     break;
                 case "USB":
@@ -485,6 +484,7 @@ namespace RallaTro.Desktop
 				bool res = params_form.ShowDialog() == DialogResult.OK;
 				// Values are taken even when the dialog was cancelled.
 				AdditionalParamsValues = params_form.GetParams();
+				params_form.Dispose();
 				return res;
 			}
 			else return true;
@@ -513,10 +513,16 @@ namespace RallaTro.Desktop
 		{
 			if(odConfigururation.ShowDialog() == DialogResult.OK)
 			{
-                // Throws if the file cannot be read or does not hold well-formed XML, and nothing
-                // here catches it.
-                string props = File.ReadAllText(odConfigururation.FileName);
-				SetConnectionProperties(props);
+                // A file that cannot be read or is not a connection file is refused with a message.
+                try
+                {
+                    string props = File.ReadAllText(odConfigururation.FileName);
+                    SetConnectionProperties(props);
+                }
+                catch
+                {
+                    MessageBox.Show(Translations.Translate("INCORRECTFILE"));
+                }
 			}
 		}
 

@@ -519,10 +519,11 @@ namespace RallaTro.Desktop
                     if (MessageBox.Show(Translations.Translate("UNSUPPORTEDVERSIONS"), "", MessageBoxButtons.YesNo)
                         != DialogResult.Yes)
                         return;
-                FileName = odMain.FileName;
-                string XmlContent = File.ReadAllText(FileName);
+                string XmlContent = File.ReadAllText(odMain.FileName);
 
                 TreeNode rootNode = TTObjectFactory.LoadTreeXml(XmlContent);
+                // The file name is taken only once the file has been read as a tree.
+                FileName = odMain.FileName;
                 tvNetwork.Nodes.Clear();
                 tvNetwork.Nodes.Add(rootNode);
                 // Clearing the selection first makes selecting the root raise AfterSelect even if
@@ -771,8 +772,10 @@ namespace RallaTro.Desktop
                 string ID = Elem.ID;
                 fSelectNodes f = new fSelectNodes();
                 TreeNode node;
-                // Only siblings of the selected node with the same element ID are offered. The
-                // selected node must have a parent.
+                // Only siblings of the selected node with the same element ID are offered; the root
+                // has none.
+                if (tvNetwork.SelectedNode.Parent == null)
+                    return;
                 foreach (TreeNode n in tvNetwork.SelectedNode.Parent.Nodes)
                 {
                     node = (TreeNode)n;

@@ -79,7 +79,7 @@ namespace RallaTro.Desktop.classes {
 				rule.checkResult = true;
 				return;
 			}
-			if ( peripheralNode.Nodes.Count <= partitionId ) {
+			if ( peripheralNode.Nodes.Count < partitionId ) {
 				rule.checkResult = false;
 				return;
 			}
@@ -151,7 +151,6 @@ namespace RallaTro.Desktop.classes {
 						return;
 					}
 					rule.checkResult = true;
-					return;
 				}
 			}
 		}
@@ -184,7 +183,7 @@ namespace RallaTro.Desktop.classes {
 				rule.checkResult = true;
 				return;
 			}
-			if ( peripheralNode.Nodes.Count <= partitionId ) {
+			if ( peripheralNode.Nodes.Count < partitionId ) {
 				rule.checkResult = false;
 				return;
 			}

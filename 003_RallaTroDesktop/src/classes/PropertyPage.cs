@@ -232,7 +232,7 @@ namespace RallaTro.Desktop.classes
 
             foreach (UniqueGroup uniqueGroup in rootElement.UniqueGroups)
             {
-                
+                value = "";
                 TreeNode validationRoot = node;
                 // With a scope, checking starts from the nearest ancestor, or this node itself,
                 // whose element ID equals ScopeElementId. Groups with no such node are skipped.

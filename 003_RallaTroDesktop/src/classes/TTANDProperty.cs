@@ -88,11 +88,11 @@ namespace RallaTro.Desktop.classes
                 newElement.CellBorderStyle = TableLayoutPanelCellBorderStyle.Single;
                 newElement.SuspendLayout();
 
-                    for (int i= 0; i < newElement.RowCount; i++)
+                    for (int i= 0; i < newElement.ColumnCount; i++)
                     {
                         ColumnStyle cs = new ColumnStyle();
                         cs.SizeType = SizeType.AutoSize;
-                        _element.ColumnStyles.Add(cs);
+                        newElement.ColumnStyles.Add(cs);
                     }
                     for (int i = 0; i < _element.ColumnCount; i++)
                     {
@@ -112,6 +112,7 @@ namespace RallaTro.Desktop.classes
                  
                 newElement.ResumeLayout();
                 Container.Controls.Remove(_element);
+                _element.Dispose();
                 _element = newElement;
                 Container.Controls.Add(_element, 1, Container.RowCount-1);
             }

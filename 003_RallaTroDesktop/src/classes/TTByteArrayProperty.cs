@@ -92,24 +92,26 @@ namespace RallaTro.Desktop.classes
          */
         private void buttonAdd_Click(object sender, EventArgs e)
         {
-            OpenFileDialog ofd = new OpenFileDialog();
-            // The same pattern serves as both the description and the filter, e.g. "*.bin" becomes
-            // "*.bin|*.bin".
-            ofd.Filter = filter + "|" + filter;
-            if (ofd.ShowDialog() == DialogResult.OK)
+            using (OpenFileDialog ofd = new OpenFileDialog())
             {
-                FileInfo fi = new FileInfo(ofd.FileName);
-                // A file of exactly Size bytes is accepted. A larger one returns before Changed,
-                // so the value and the changed flag stay as they were.
-                if (fi.Length > Size)
+                // The same pattern serves as both the description and the filter, e.g. "*.bin" becomes
+                // "*.bin|*.bin".
+                ofd.Filter = filter + "|" + filter;
+                if (ofd.ShowDialog() == DialogResult.OK)
                 {
-                    MessageBox.Show(Translations.Translate("FILETOOBIG"));
-                    return;
+                    FileInfo fi = new FileInfo(ofd.FileName);
+                    // A file of exactly Size bytes is accepted. A larger one returns before Changed,
+                    // so the value and the changed flag stay as they were.
+                    if (fi.Length > Size)
+                    {
+                        MessageBox.Show(Translations.Translate("FILETOOBIG"));
+                        return;
+                    }
+                    value = File.ReadAllBytes(ofd.FileName);
                 }
-                value = File.ReadAllBytes(ofd.FileName);
+                // A cancelled dialog leaves the value and the changed flag as they were.
+                else return;
             }
-            // Also reached when the dialog is cancelled, so cancelling still marks the property
-            // changed.
             ChangeLabel();
             Changed(); 
         }

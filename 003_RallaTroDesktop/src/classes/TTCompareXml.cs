@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 
 namespace RallaTro.Desktop.classes
@@ -83,7 +84,8 @@ namespace RallaTro.Desktop.classes
 
             // Children equal old value.
             List<XmlNode> removeChildren = new List<XmlNode>();
-            foreach (object Children in Node1.SelectNodes("ELEMENTS/ELEMENT"))
+            // A list taken before the loop, as the matched children are removed inside it.
+            foreach (object Children in new List<XmlNode>(Node1.SelectNodes("ELEMENTS/ELEMENT").Cast<XmlNode>()))
             {
                 XmlNode Child1 = (XmlNode)Children;
 

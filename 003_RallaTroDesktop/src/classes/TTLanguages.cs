@@ -56,10 +56,10 @@ namespace RallaTro.Desktop.classes
         {
             try
             {
-                RegistryKey software = Registry.CurrentUser.CreateSubKey("Software");
-                RegistryKey keyTortabex = software.CreateSubKey("PROSTE");
-                // Failures are swallowed, so the choice then lasts only for this run.
-                keyTortabex.SetValue("Language", Languages[SelectedIndex].ShortName);
+                using (RegistryKey software = Registry.CurrentUser.CreateSubKey("Software"))
+                using (RegistryKey keyTortabex = software.CreateSubKey("PROSTE"))
+                    // Failures are swallowed, so the choice then lasts only for this run.
+                    keyTortabex.SetValue("Language", Languages[SelectedIndex].ShortName);
             }
             catch { }
         }
@@ -83,11 +83,12 @@ namespace RallaTro.Desktop.classes
             //загружаем данные о выбранном языке из регистра
             try
             {
-                RegistryKey software = Registry.CurrentUser.CreateSubKey("Software");
-                RegistryKey keyTortabex = software.CreateSubKey("PROSTE");
-                // A missing value makes GetValue return null, so ToString throws and the method
-                // returns false.
-                string shortName = keyTortabex.GetValue("Language").ToString();
+                string shortName;
+                using (RegistryKey software = Registry.CurrentUser.CreateSubKey("Software"))
+                using (RegistryKey keyTortabex = software.CreateSubKey("PROSTE"))
+                    // A missing value makes GetValue return null, so ToString throws and the method
+                    // returns false.
+                    shortName = keyTortabex.GetValue("Language").ToString();
                 // An unknown stored name leaves the selection unchanged, but the method still
                 // returns true.
                 SetSelectedLanguage(shortName);

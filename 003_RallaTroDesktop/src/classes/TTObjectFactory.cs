@@ -180,8 +180,8 @@ namespace RallaTro.Desktop.classes
          */
         public static TTProperty CreateProperty(XmlNode Node)
         {
-            // An unknown TYPE leaves this null, and the InitFromXml call below then throws. A
-            // missing TYPE attribute throws on the switch itself.
+            // An unknown TYPE gives null, which the callers skip. A missing TYPE attribute throws on
+            // the switch itself.
             TTProperty property = null;
 
 
@@ -205,7 +205,8 @@ namespace RallaTro.Desktop.classes
                 case "AND": property = new TTANDProperty(); break;
                 case "PASSWORD": property = new TTPasswordProperty(); break;
             }           
-            property.InitFromXml(Node);
+            if (property != null)
+                property.InitFromXml(Node);
             return property;
         }
 

@@ -126,7 +126,7 @@ namespace RallaTro.Desktop.classes
          */
         public override byte[] GetValue()
         {
-            char[] temp = new char[_length];
+            char[] temp = new char[Math.Max(_length, _element.Text.Length)];
             string text = _element.Text;
             text.CopyTo(0, temp, 0, text.Length);
 
@@ -162,19 +162,11 @@ namespace RallaTro.Desktop.classes
                 return false;
             }
                
-            if (_numericonly && _element.Text != "")
+            // Digits only, of any count: no sign, no spaces.
+            if (_numericonly && _element.Text != "" && Regex.Match(_element.Text, @"[\d]{1,}").Value != _element.Text)
             {
-                try
-                {
-                    // Any text Convert.ToInt32 accepts passes. A leading sign is allowed, and a
-                    // number beyond the Int32 range, e.g. 9999999999, fails.
-                    Convert.ToInt32(_element.Text);
-                }
-                catch
-                {
-                    MessageBox.Show(string.Format(Translations.Translate("ENTERDIGITS"), ID));
-                    return false;
-                }
+                MessageBox.Show(string.Format(Translations.Translate("ENTERDIGITS"), ID));
+                return false;
             }
             // The minimum length is checked only on non-empty text. Emptiness is left to the
             // Required check.
@@ -216,7 +208,7 @@ namespace RallaTro.Desktop.classes
         {
             // The default comes from the VALUE attribute and is encoded the same way as in
             // GetValue.
-            char[] temp = new char[_length];
+            char[] temp = new char[Math.Max(_length, value.Length)];
             string text = value;
             text.CopyTo(0, temp, 0, text.Length);
 

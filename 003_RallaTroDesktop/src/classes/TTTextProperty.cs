@@ -73,7 +73,8 @@ namespace RallaTro.Desktop.classes {
 		}
 
 		public override byte[] GetValue() {
-			char[] CHvalue = new char[_length];
+			// A text longer than LENGTH, as SetValue may give, is kept whole.
+			char[] CHvalue = new char[Math.Max( _length, _element.Text.Length )];
 			String textval = _element.Text;
 
 			textval.CopyTo( 0, CHvalue, 0, textval.Length );
@@ -122,7 +123,7 @@ namespace RallaTro.Desktop.classes {
 			return _element.Text;
 		}
 		public override byte[] GetDefaultValue() {
-			char[] CHvalue = new char[_length];
+			char[] CHvalue = new char[Math.Max( _length, this.value.Length )];
 			String textval = this.value;
 
 			textval.CopyTo( 0, CHvalue, 0, textval.Length );

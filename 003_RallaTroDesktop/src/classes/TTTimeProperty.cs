@@ -22,6 +22,8 @@ namespace RallaTro.Desktop.classes
         {
             base.CreateInterface(Container);
             _element = new MaskedTextBox();
+            // The invariant culture keeps the mask's separator a colon, which GetValue splits on.
+            _element.Culture = System.Globalization.CultureInfo.InvariantCulture;
             _element.Mask = "00:00";
             _element.Text = "00:00";
             // Unfilled positions show a space instead of the default prompt.

@@ -1030,6 +1030,7 @@ namespace RallaTro.Desktop.classes
             // The connection settings used in the dialog are stored back even when the dialog is
             // cancelled.
             CommSettings =  fc.GetConnectionProperties().InnerXml;
+            fc.Dispose();
 
         }
 
@@ -1091,6 +1092,7 @@ namespace RallaTro.Desktop.classes
                 oldElement = t;
 
 			}
+            fc.Dispose();
 
 			//reselect the element so its page is initialized again
 			if ( oldElement.Parent != null)
@@ -1133,9 +1135,11 @@ namespace RallaTro.Desktop.classes
                 fr.xml1 = fc.xml;
                 fr.xml2 = SWRCTree;
                 fr.ShowDialog();
+                fr.Dispose();
 			}
 
             CommSettings = fc.GetConnectionProperties().InnerXml;
+            fc.Dispose();
 
         }
 
@@ -1165,6 +1169,7 @@ namespace RallaTro.Desktop.classes
             fc.ShowDialog();
 
             CommSettings = fc.GetConnectionProperties().InnerXml;
+            fc.Dispose();
             
 
         }
@@ -1194,9 +1199,11 @@ namespace RallaTro.Desktop.classes
                 fLog flog = new fLog();
                 flog.Log = fc.xml;
                 flog.ShowDialog();
+                flog.Dispose();
             }
 
             CommSettings = fc.GetConnectionProperties().InnerXml;
+            fc.Dispose();
         }
 
 		/// <summary>
@@ -1226,11 +1233,10 @@ namespace RallaTro.Desktop.classes
 				TTTreeElement tte = (TTTreeElement)tn.Tag;
 				if (tte.ID == "NETWORK") {
 					foreach (TTElementProperties ttep in tte.Properties) {
-						// The first two data bytes are read as a 16-bit integer in machine byte
-						// order, which is little-endian on Windows, so {0x50,0x00} gives "80".
-						// Values above 32767 come out negative.
+						// The first two data bytes are read as an unsigned 16-bit integer in machine
+						// byte order, which is little-endian on Windows, so {0x50,0x00} gives "80".
 						if (ttep.ID == "Port")
-							return BitConverter.ToInt16(ttep.data, 0).ToString();
+							return BitConverter.ToUInt16(ttep.data, 0).ToString();
 					}
 				}
 			}
