@@ -334,11 +334,11 @@ namespace Tests
 
             // A file that is not a tree is refused, and Save still writes the loaded one.
             string bad = file + ".TDF";
-            File.WriteAllText(bad, "not a tree");
+            File.WriteAllText(bad, "<NOTATREE/>");
             Get<OpenFileDialog>(main, "odMain").FileName = bad;
             Assert.Contains("The file is not correct.", Answer(() => Call(main, "bLoad_Click", null, EventArgs.Empty), No, OK, OK));
             Answer(() => Call(main, "bSave_Click", null, EventArgs.Empty));
-            Assert.Equal("not a tree", File.ReadAllText(bad));
+            Assert.Equal("<NOTATREE/>", File.ReadAllText(bad));
             Close(main, No);
             File.Delete(file);
             File.Delete(bad);
