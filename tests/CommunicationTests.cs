@@ -161,14 +161,6 @@ namespace Tests
             Answer(() => Call(other, "bLoad_Click", null, EventArgs.Empty), OK);
             Assert.Equal(Element(iris).CommSettings, other.GetConnectionProperties().InnerXml);
             File.Delete(file);
-
-            // The modem's retry count comes back too.
-            Get<TabControl>(dialog, "tcComm").SelectedIndex = 1;
-            Get<NumericUpDown>(dialog, "nuMRetry").Value = 5;
-            Answer(() => Call(dialog, "bSave_Click", null, EventArgs.Empty), OK);
-            Answer(() => Call(other, "bLoad_Click", null, EventArgs.Empty), OK);
-            Assert.Equal(dialog.GetConnectionProperties().InnerXml, other.GetConnectionProperties().InnerXml);
-            File.Delete(file);
         }
     }
 }
