@@ -9,7 +9,8 @@ namespace Medias
     {
         /// <summary>
         /// The native entry points are bound by their decorated C++ names, so the names must match
-        /// the DLL's exports exactly; "YA" in them marks the cdecl convention. The path is relative to the process working directory.
+        /// the DLL's exports exactly; "YA" in them marks the cdecl convention. The path is relative
+        /// to the process working directory.
         /// </summary>
         [DllImport(@"./lib/Dll_USB.dll",
         EntryPoint = "?fWriteToAFP@@YAHHPAD@Z",
