@@ -62,26 +62,26 @@ namespace Devices
 
         private void MediaSent(object sender, EventArgs e)
         {
-            if (__OnSent != null)
-                __OnSent(sender, e);
+            if (onSent != null)
+                onSent(sender, e);
         }
 
         private void MediaError(string operation, Medias.CommunicationStatus status)
         {
-            if (__OnError != null)
-                __OnError(operation, status);
+            if (onError != null)
+                onError(operation, status);
         }
 
         private void MediaDisconnected(object sender, EventArgs e)
         {
-            if (__OnDisconnected != null)
-                __OnDisconnected(sender, e);
+            if (onDisconnected != null)
+                onDisconnected(sender, e);
         }
 
         private void MediaConnected(object sender, EventArgs e)
         {
-            if (__OnConnected != null)
-                __OnConnected(sender, e);
+            if (onConnected != null)
+                onConnected(sender, e);
         }
 
         public static void CA62SE_LOG(TTDevice device, StringBuilder result)
@@ -269,16 +269,16 @@ namespace Devices
             
             if (result == null)
             {
-                if (__OnError != null)
-                    __OnError.Invoke("Response not valid", CommunicationStatus.COMMONERROR);
+                if (onError != null)
+                    onError.Invoke("Response not valid", CommunicationStatus.COMMONERROR);
                 return null;
 
             }
             else
             {
                 int pCount = result.Length;
-                if (__OnSent != null)
-                    __OnSent(this, new EventArgs());
+                if (onSent != null)
+                    onSent(this, new EventArgs());
 
                 // The reply is copied into a new array before validation, so the caller doesn't
                 // hold the media's buffer.
@@ -287,8 +287,8 @@ namespace Devices
                 
                 if (!ValidAnswer(packet))
                 {
-                    if (__OnError != null)
-                        __OnError.Invoke("Response not valid", CommunicationStatus.COMMONERROR);
+                    if (onError != null)
+                        onError.Invoke("Response not valid", CommunicationStatus.COMMONERROR);
                     return null;
                 }
                 
@@ -483,7 +483,7 @@ namespace Devices
         //Event Variables
         #region Event Variables
 
-        private EventHandler __OnConnected;
+        private EventHandler onConnected;
         /// <summary>
         /// Ajax cihaz baglaninca tetiklenir
         /// </summary>
@@ -491,15 +491,15 @@ namespace Devices
         {
             add
             {
-                __OnConnected += value;
+                onConnected += value;
             }
             remove
             {
-                __OnConnected -= value;
+                onConnected -= value;
             }
         }
 
-        private EventHandler __OnSent;
+        private EventHandler onSent;
         /// <summary>
         /// Ajax cihaza komut gonderilince tetiklenir
         /// </summary>
@@ -507,15 +507,15 @@ namespace Devices
         {
             add
             {
-                __OnSent += value;
+                onSent += value;
             }
             remove
             {
-                __OnSent -= value;
+                onSent -= value;
             }
         }
 
-        private EventHandler __OnDisconnected;
+        private EventHandler onDisconnected;
         /// <summary>
         /// Ajax cihaz baglantisi kesilince tetiklenir
         /// </summary>
@@ -523,15 +523,15 @@ namespace Devices
         {
             add
             {
-                __OnDisconnected += value;
+                onDisconnected += value;
             }
             remove
             {
-                __OnDisconnected -= value;
+                onDisconnected -= value;
             }
         }
 
-        private Medias.ErrorOccuredEvent __OnError;
+        private Medias.ErrorOccuredEvent onError;
         /// <summary>
         /// Ajax cihazdan deger okunurken hata varsa tetiklenir
         /// </summary>
@@ -539,12 +539,12 @@ namespace Devices
         {
             add
             {
-                __OnError += value;
+                onError += value;
 
             }
             remove
             {
-                __OnError -= value;
+                onError -= value;
             }
         }
         #endregion

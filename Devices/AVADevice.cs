@@ -515,21 +515,21 @@ namespace Devices
         /// Any 0xAA after the start byte is sent twice, so a single 0xAA always marks a frame
         /// start. For example, payload {0x10, 0xAA} becomes AA 02 10 AA AA BC.
         /// </summary>
-        private byte[] FormCommand(byte[] Command)
+        private byte[] FormCommand(byte[] command)
         {
             List<byte> arr = new List<byte>();
-            arr.Add((byte)0xAA);
+            arr.Add(0xAA);
             // The length counts unescaped payload bytes. Convert.ToByte throws for payloads longer
             // than 255 bytes.
-            byte len = Convert.ToByte(Command.Length);
+            byte len = Convert.ToByte(command.Length);
             // The length byte is escaped like any payload byte, so a 170-byte payload is sent with
             // the length written as AA AA.
             if (len == 0xAA)
                 arr.Add(0xAA);
             arr.Add(len);
-            foreach (byte p in Command)
+            foreach (byte p in command)
             {
-                if (p == (byte)0xAA)
+                if (p == 0xAA)
                 {
                     arr.Add(0xAA);
                     arr.Add(0xAA);
@@ -545,9 +545,7 @@ namespace Devices
             // byte on receive.
             if (crcValue == 0xAA)
                 arr.Add(crcValue);
-            byte[] retVal = new byte[arr.Count];
-            for (int i = 0; i < arr.Count; i++) retVal[i] = arr[i];
-            return retVal;
+            return arr.ToArray();
         }
 
         /// <summary>
@@ -557,7 +555,7 @@ namespace Devices
         /// </summary>
         private bool ValidAnswer(byte[] buf)
         {
-            if (buf[0] != (byte)(0xAA)) return false;
+            if (buf[0] != 0xAA) return false;
             else
             {
                 List<byte> data = new List<byte>();
@@ -568,8 +566,7 @@ namespace Devices
                     data.Add(buf[i]);
                     if (i > 0 && buf[i] == 0xAA) data.Add(buf[i]);
                 }
-                bool retVal = GetCRC(data) == buf[buf.Length - 1];
-                return retVal;
+                return GetCRC(data) == buf[buf.Length - 1];
             }
         }
 
@@ -587,7 +584,7 @@ namespace Devices
             for (; i < cmd.Length - 1; i++)
             {
                 result.Add(cmd[i]);
-                if (cmd[i] == (byte)0xAA && cmd[i + 1] == (byte)0xAA)
+                if (cmd[i] == 0xAA && cmd[i + 1] == 0xAA)
                     i++;
             }
             if (i < cmd.Length)
@@ -700,7 +697,7 @@ namespace Devices
             string tmp = "";
             for (int i = bytePos; i < bytePos + length; i++)
             {
-                byte par = Convert.ToByte(data[i]);
+                byte par = data[i];
                 tmp += par.ToString("x2").ToUpper();
             }
             result = CommonFuncs.GetUnicodeValue(tmp);
@@ -803,7 +800,7 @@ namespace Devices
             string tmp = "";
             for (int i = bytePos; i < bytePos + length; i++)
             {
-                tmp += Convert.ToByte(data[i]).ToString("x2");
+                tmp += data[i].ToString("x2");
             }
             result = CommonFuncs.GetUnicodeValue(tmp);
         }

@@ -2,7 +2,7 @@ using System;
 
 namespace Devices {
     /// <summary>
-    /// This class implements communication via the OBD-II "cable" ARGUS
+    /// Driver for the Argus panel over RS232; reads and writes go to a copy of its memory
     /// </summary>
     public class ArgusDevice : TTDevice {
         /// <summary>

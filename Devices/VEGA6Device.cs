@@ -885,7 +885,7 @@ namespace Devices
             string temp = "";
             for (int i = bytePos; i < bytePos+length; i++)
             {
-                byte tmp = Convert.ToByte(data[i]);
+                byte tmp = data[i];
                 // Two digits a byte, so 0x05 becomes "05" and 0x15 becomes "15".
                 temp += tmp.ToString("x2");
             }

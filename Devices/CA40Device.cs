@@ -697,7 +697,7 @@ namespace Devices {
         public static void BYTE2HEX(byte[] data, int bytePos, int length, ref string result) {
             string hexString = "";
             for (int i = bytePos; i < (bytePos + length); i++) {
-                byte aByte = Convert.ToByte(data[i]);
+                byte aByte = data[i];
                 hexString += aByte.ToString("x2");
             }
             result = CommonFuncs.GetUnicodeValue(hexString);
