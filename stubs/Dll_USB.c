@@ -2,7 +2,7 @@
  * request written with fWriteToAFP to the IRIS stand-in panel (stubs/IrisPanel) over loopback TCP,
  * port IRIS_PANEL_PORT (default 4001), and gives the reply back in the pieces fReadFromAFP asks
  * for; a read past the end returns 0. Mono maps the decorated names IRIS_USB.cs imports onto
- * these plain ones (dllmap in 002_Medias/Medias.dll.config). */
+ * these plain ones (dllmap in Medias/Medias.dll.config). */
 #include <arpa/inet.h>
 #include <netinet/in.h>
 #include <stdlib.h>

@@ -25,7 +25,7 @@ namespace Medias
         ExactSpelling = true,
         CallingConvention = CallingConvention.Cdecl)]
         [SuppressUnmanagedCodeSecurityAttribute()]
-        public static extern Int32 fReadFromAFP(Int32 Len, byte[] DataToSend);
+        public static extern Int32 fReadFromAFP(Int32 Len, byte[] ReceivedData);
     }
 
     /// <summary>
@@ -102,7 +102,7 @@ namespace Medias
                 {
                     if (OnError != null)
                         OnError("send", CommunicationStatus.COMMONERROR);
-                    return (null);
+                    return null;
                 }  
         }
 

@@ -58,33 +58,33 @@ namespace Medias
 
         }
         /// <summary>
-        /// i__ becomes 1 once "CONNECT" is seen in the modem's text replies; after that the event
-        /// handler stops reading so SendCommand and ReadResult get the raw bytes.
+        /// connectSeen becomes 1 once "CONNECT" is seen in the modem's text replies; after that the
+        /// event handler stops reading so SendCommand and ReadResult get the raw bytes.
         /// </summary>
-        int i__ = 0;
-        object o = new object();
-        string responce = "";
+        int connectSeen = 0;
+        object connectLock = new object();
+        string response = "";
         /// <summary>
-        /// Shared state is guarded by o because this runs on the serial port's event thread while
-        /// Connect polls i__.
+        /// Shared state is guarded by connectLock because this runs on the serial port's event
+        /// thread while Connect polls connectSeen.
         /// </summary>
         void port_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
 
-            Monitor.Enter(o);
+            Monitor.Enter(connectLock);
             bool flag = false;
-            flag = (i__ == 1);
-            Monitor.Exit(o);
+            flag = (connectSeen == 1);
+            Monitor.Exit(connectLock);
             if (flag) return;
-            Monitor.Enter(o);
-            responce += port.ReadExisting();
-            flag = responce.Contains("CONNECT");
-            Monitor.Exit(o);
+            Monitor.Enter(connectLock);
+            response += port.ReadExisting();
+            flag = response.Contains("CONNECT");
+            Monitor.Exit(connectLock);
             if (flag)
             {
-                Monitor.Enter(o);
-                i__ = 1;
-                Monitor.Exit(o);
+                Monitor.Enter(connectLock);
+                connectSeen = 1;
+                Monitor.Exit(connectLock);
             }
         }
 
@@ -163,10 +163,10 @@ namespace Medias
             // INITSTRING from the connection document overrides the value from the config file.
             modem_init_string = connectionProperties.LastChild.Attributes["INITSTRING"].Value;
 
-            Monitor.Enter(o);
-            responce = "";
-            i__ = 0;
-            Monitor.Exit(o);
+            Monitor.Enter(connectLock);
+            response = "";
+            connectSeen = 0;
+            Monitor.Exit(connectLock);
             CommunicationStatus res = ConnectToPort(connectionProperties);
             if (res != CommunicationStatus.OK) return res;
             // Each one-second pause gives the modem time to act on the previous AT command before
@@ -183,9 +183,9 @@ namespace Medias
             while (true)
             {
                 bool flag = false;
-                Monitor.Enter(o);
-                flag = (i__ == 1);
-                Monitor.Exit(o);
+                Monitor.Enter(connectLock);
+                flag = (connectSeen == 1);
+                Monitor.Exit(connectLock);
                 if (flag)
                 {
                     if (OnConnected != null) OnConnected(this, new EventArgs());

@@ -14,7 +14,7 @@ namespace Medias
     {
 
         protected SerialPort port;
-        Stack<byte[]> Responces;
+        Stack<byte[]> Responses;
         private byte deviceType;
         private byte[] midResult;
         List<byte> errors = new List<byte>{ 0, 0xf3, 0xf5, 0xf7, 0xfd, 0xff };
@@ -36,7 +36,7 @@ namespace Medias
             port.DataReceived += new SerialDataReceivedEventHandler(port_DataReceived);
             port.ReadTimeout = 2000;
             port.WriteTimeout = 2000;
-            Responces = new Stack<byte[]>();
+            Responses = new Stack<byte[]>();
         }
         
         private void OutputConsole(string dir, byte[] buffer)
@@ -55,9 +55,9 @@ namespace Medias
         void port_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             byte[] readBuffer = new byte[4096];
-            int Len = port.Read(readBuffer, 0, readBuffer.Length);
-            byte[] dataBuffer = new byte[Len];
-            Array.Copy(readBuffer, dataBuffer, Len);
+            int length = port.Read(readBuffer, 0, readBuffer.Length);
+            byte[] dataBuffer = new byte[length];
+            Array.Copy(readBuffer, dataBuffer, length);
 
             byte[] joined = midResult == null ? dataBuffer : midResult.Concat(dataBuffer).ToArray();
             // A frame whose header or payload has not all come in waits for more data.
@@ -86,9 +86,9 @@ namespace Medias
                 if (dataBuffer != null)
                 {
                     // Locked because GetFromStack pops from another thread.
-                    lock (Responces)
+                    lock (Responses)
                     {
-                        Responces.Push(dataBuffer);
+                        Responses.Push(dataBuffer);
                     }
                 }
             }
@@ -183,11 +183,11 @@ namespace Medias
             if (OnDisconnected != null) OnDisconnected(this, new EventArgs());
         }
 
-        private void ClearResponces()
+        private void ClearResponses()
         {
-            lock (Responces)
+            lock (Responses)
             {
-                Responces.Clear();
+                Responses.Clear();
                 midResult = null;
             }
         }
@@ -201,12 +201,12 @@ namespace Medias
             byte[] ret = null;
             while ((DateTime.Now - Start).TotalMilliseconds < WaitTimeOut)
             {
-                lock (Responces)
+                lock (Responses)
                 {
                     // A stack gives the newest reply first, so if several replies piled up the
                     // older ones stay until the next command is sent.
-                    if (Responces.Count > 0)
-                        ret = Responces.Pop();
+                    if (Responses.Count > 0)
+                        ret = Responses.Pop();
                 }
                 if (ret != null)
                 {
@@ -221,14 +221,14 @@ namespace Medias
         public override byte[] SendCommand(byte[] command, int timeout)
         {
 
-            byte[] vary;
+            byte[] frame;
 
             // A reply that came after its command gave up belongs to no later command.
-            ClearResponces();
+            ClearResponses();
             try
             {
-                vary = PutWrapper(command);
-                port.Write(vary, 0, vary.Length);
+                frame = PutWrapper(command);
+                port.Write(frame, 0, frame.Length);
 
             }
             catch
@@ -251,8 +251,8 @@ namespace Medias
         {
             try
             {
-                byte[] vary = PutWrapper(command);
-                port.Write(vary, 0, vary.Length);
+                byte[] frame = PutWrapper(command);
+                port.Write(frame, 0, frame.Length);
             }
             catch
             {
@@ -268,14 +268,14 @@ namespace Medias
         //Только послать, не дожидаясь результата
         public override void JustSendCommand(byte[] command, int timeout)
         {
-            byte[] vary;
+            byte[] frame;
 
             // A reply that came after its command gave up belongs to no later command.
-            ClearResponces();
+            ClearResponses();
             try
             {
-                vary = PutWrapper(command);
-                port.Write(vary, 0, vary.Length);
+                frame = PutWrapper(command);
+                port.Write(frame, 0, frame.Length);
 
             }
             catch
