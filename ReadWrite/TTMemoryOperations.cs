@@ -469,7 +469,7 @@ namespace ReadWrite
         /// An element with no CONDITIONBYTE is always included. Otherwise, bytes from a previously
         /// saved response are compared case-insensitively with CONDITIONVALUE.
         /// </summary>
-        private bool CondtionOk(XmlNode node)
+        private bool ConditionOk(XmlNode node)
         {
             if (node.Attributes["CONDITIONBYTE"] == null)
                 return true;
@@ -488,38 +488,38 @@ namespace ReadWrite
         /// document root and is returned in place of an ELEMENTS wrapper. Null when the device
         /// refused a command.
         /// </summary>
-        private XmlNode GetSubElelemnts(XmlNode srcRoot, XmlDocument destDoc, XmlNode destNode)
+        private XmlNode GetSubElements(XmlNode srcRoot, XmlDocument destDoc, XmlNode destNode)
         {
             XmlNode subNodes = destDoc.CreateNode(XmlNodeType.Element, "ELEMENTS", "");
             if (destNode != null)
                 destNode.AppendChild(subNodes);
             foreach (XmlNode nodeElement in srcRoot.SelectNodes("ELEMENT"))
             {
-                if (!CondtionOk(nodeElement))
+                if (!ConditionOk(nodeElement))
                     continue;
 
-                XmlNode nodeSublement = destDoc.CreateNode(XmlNodeType.Element, "ELEMENT", "");
+                XmlNode nodeSubElement = destDoc.CreateNode(XmlNodeType.Element, "ELEMENT", "");
                 XmlAttribute attr1 = destDoc.CreateAttribute("ID");
                 attr1.Value = nodeElement.Attributes["ID"].Value;
-                nodeSublement.Attributes.Append(attr1);
+                nodeSubElement.Attributes.Append(attr1);
 
                 // to be added add first node as no new element is inserted to the tree,
                 // just field values are added to documents
                 if (destNode != null)
-                    subNodes.AppendChild(nodeSublement);
+                    subNodes.AppendChild(nodeSubElement);
                 else
                 {
                     // modify subNodes to output Node
-                    destDoc.AppendChild(nodeSublement);
+                    destDoc.AppendChild(nodeSubElement);
                     // An XmlDocument allows only one root, so a second included top-level element
                     // makes AppendChild throw.
-                    subNodes = nodeSublement;
+                    subNodes = nodeSubElement;
 
                     // add xml version attr
                     XmlAttribute attr2 = destDoc.CreateAttribute("XMLVERSION");
                     // get version from configuration
                     attr2.Value = srcRoot.OwnerDocument.LastChild.Attributes["XMLVERSION"].Value;
-                    nodeSublement.Attributes.Append(attr2);
+                    nodeSubElement.Attributes.Append(attr2);
                 }
 
                 // Commands run in document order. Saved responses from this element become
@@ -530,24 +530,24 @@ namespace ReadWrite
                     return null;
 
                 //Add properties
-                AddProperties(nodeElement, nodeSublement, everything);
+                AddProperties(nodeElement, nodeSubElement, everything);
 
                 if (nodeElement.Attributes["OPERATION"] != null)
                 {
                     string id = nodeElement.Attributes["PROPERTY"].Value;
-                    string val = nodeSublement.SelectSingleNode("PROPERTIES/PROPERTY[@ID='" + id + "']").Attributes["VALUE"].Value;
+                    string val = nodeSubElement.SelectSingleNode("PROPERTIES/PROPERTY[@ID='" + id + "']").Attributes["VALUE"].Value;
                     // OPERATION renames the output element. The device method maps the chosen
                     // property's value to the new ID.
-                    ProcessElementOperation(nodeSublement, nodeElement.Attributes["OPERATION"].Value, val);
+                    ProcessElementOperation(nodeSubElement, nodeElement.Attributes["OPERATION"].Value, val);
                 }
 
                 XmlNode elementnodes = nodeElement.SelectSingleNode("ELEMENTS");
                 if (elementnodes != null)
                 {
-                    XmlNode subElements = GetSubElelemnts(elementnodes, destDoc, nodeSublement);
+                    XmlNode subElements = GetSubElements(elementnodes, destDoc, nodeSubElement);
                     if (subElements == null)
                         return null;
-                    nodeSublement.AppendChild(subElements);
+                    nodeSubElement.AppendChild(subElements);
                 }
             }
             return subNodes;
@@ -582,7 +582,7 @@ namespace ReadWrite
             XmlDocument document = new XmlDocument();
             // The root is the first ELEMENT passing its condition. If no element passes, the
             // ELEMENTS wrapper itself becomes the root.
-            XmlNode root = GetSubElelemnts(readConfig.LastChild.SelectSingleNode("ELEMENTS"), document, null);
+            XmlNode root = GetSubElements(readConfig.LastChild.SelectSingleNode("ELEMENTS"), document, null);
             if (root == null)
                 return null;
             document.AppendChild(root);
