@@ -8,7 +8,7 @@ dotnet build RallaTro.slnx -nologo -v q || exit 1
 mono stubs/IrisPanel/bin/Debug/net48/IrisPanel.exe 4001 & panel=$!
 python3 -m http.server 8765 --bind 127.0.0.1 --directory stubs/update >/dev/null 2>&1 & update=$!
 trap 'kill $panel $update 2>/dev/null' EXIT
-cd 003_RallaTroDesktop/bin/Debug/net48
+cd RallaTro.Desktop/bin/Debug/net48
 MONO_IOMAP=all mono RallaTro.Desktop.exe "$@"
 # Language restarts the program (Application.Restart) as a new process in this process group:
 # the stand-ins stay until the last one ends.
