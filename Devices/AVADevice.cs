@@ -427,23 +427,23 @@ namespace Devices
         /// first 6 bytes are cut off and the remainder is returned as the reply. If nothing follows
         /// the broadcast, the method returns null, so SendCommand reads again.
         /// </summary>
-        private byte[] RemoveTimeBroadCasting(byte[] responce)
+        private byte[] RemoveTimeBroadCasting(byte[] response)
         {
             // Reads shorter than 3 bytes cannot hold a command byte at index 2, so they are passed
             // through unchanged.
-            if (responce.Length < 3) return responce;
-            if (responce[2] == (byte)Command.TIME)
+            if (response.Length < 3) return response;
+            if (response[2] == (byte)Command.TIME)
             {
-                if (responce.Length > 6)
+                if (response.Length > 6)
                 {
-                    byte[] retVal = new byte[responce.Length - 6];
-                    Array.Copy(responce, 6, retVal, 0, retVal.Length);
+                    byte[] retVal = new byte[response.Length - 6];
+                    Array.Copy(response, 6, retVal, 0, retVal.Length);
 
                     return retVal;
                 }
                 else return null;
             }
-            else return responce;
+            else return response;
         }
 
         /// <summary>

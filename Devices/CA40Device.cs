@@ -98,7 +98,7 @@ namespace Devices {
             // the caller passes values in application field order.
             if (base2look == 0x25) {
                 bases.Remove(0x24);
-                command = PreformatTransmiterWriteArray(command);
+                command = PreformatTransmitterWriteArray(command);
             }
             // The framing order matters. The XOR byte is computed over the raw bytes, then
             // everything is turned into hex text, then STX/ETX are added. Decoding reverses these
@@ -124,7 +124,7 @@ namespace Devices {
                 // The 0x24 read reply comes in panel memory layout and is reordered into
                 // application field order, the reverse of the 0x25 write.
                 if (base2look == 0x24) {
-                    result = PreformatTransmiterReadArray(result);
+                    result = PreformatTransmitterReadArray(result);
                 }
                 if ((base2look == 0x24) || (base2look == 0x15) || (base2look == 0x56))
                     bases.Add(base2look, result);
@@ -137,7 +137,7 @@ namespace Devices {
         /// must hold at least 111 bytes, since indexes up to 110 are read. Output bytes that are
         /// not assigned stay zero.
         /// </summary>
-        private byte[] PreformatTransmiterWriteArray(byte[] input) {
+        private byte[] PreformatTransmitterWriteArray(byte[] input) {
             byte[] output = new byte[77];
             output[0] = input[0];  // Reset acknowledgement
             output[1] = input[1];  // Reset acknowledgement
@@ -264,7 +264,7 @@ namespace Devices {
         /// Reverse of the write mapping. It turns a panel memory dump of at least 73 bytes into a
         /// flat list in application field order, which is the same order the 0x25 write expects.
         /// </summary>
-        private byte[] PreformatTransmiterReadArray(byte[] input) {
+        private byte[] PreformatTransmitterReadArray(byte[] input) {
             List<byte> output = new List<byte>();
             output.Add(input[0]);  // Reset acknowledgement
             output.Add(input[1]);  // Reset acknowledgement

@@ -121,9 +121,9 @@ namespace Devices
             // The write command arrives in the program's own unpacked layout and must be packed
             // into the panel's 111-byte layout before the checksum is computed over it.
             if (code == 0x25)
-            {// transmiter write
+            {// transmitter write
                 this.bases.Remove(0x24);
-                command = PreformatTransmiterWriteArray(command);
+                command = PreformatTransmitterWriteArray(command);
             }
             // The order matters. The XOR checksum is taken over the raw bytes, then everything,
             // checksum included, becomes hex text, and only then are the 0x02/0x03 frame bytes
@@ -168,8 +168,8 @@ namespace Devices
             // The reply is trimmed of its checksum before this, so the field offsets used by the
             // read converter count from the command code at index 0.
             if (code == 0x24)
-            {// transmiter read
-                answer = PreformatTransmiterReadArray(answer);
+            {// transmitter read
+                answer = PreformatTransmitterReadArray(answer);
             }
 
             // Replies to these codes are cached after the first good exchange. Later calls for the
@@ -191,7 +191,7 @@ namespace Devices
             #endregion
         }
 
-        private byte[] PreformatTransmiterWriteArray(byte[] input)
+        private byte[] PreformatTransmitterWriteArray(byte[] input)
         {
             // Unset positions of the 111-byte panel block stay zero. The input must hold at least
             // 307 entries, because the highest index read is 306.
@@ -360,7 +360,7 @@ namespace Devices
         /// step with the indices the write converter reads, so that a read followed by a write
         /// gives back the same bits.
         /// </summary>
-        private byte[] PreformatTransmiterReadArray(byte[] input)
+        private byte[] PreformatTransmitterReadArray(byte[] input)
         {
             List<byte> output = new List<byte>();
             output.Add(input[0]);
