@@ -56,7 +56,7 @@ namespace RallaTro.Desktop
 		private System.Windows.Forms.Label lMNumber;
 		private System.Windows.Forms.Button bLoad;
 		private System.Windows.Forms.Button bSave;
-		private System.Windows.Forms.OpenFileDialog odConfigururation;
+		private System.Windows.Forms.OpenFileDialog odConfiguration;
 		private System.Windows.Forms.SaveFileDialog sdConfiguration;
 		public bool InterfaceOnly;
 		private System.Windows.Forms.NumericUpDown nuMRetry;
@@ -68,7 +68,7 @@ namespace RallaTro.Desktop
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.TabPage tpUSB;
         private System.Windows.Forms.TabPage tpTcp;
-        private System.Threading.Thread T;
+        private System.Threading.Thread commThread;
         private System.Windows.Forms.Label lTPort;
         private System.Windows.Forms.NumericUpDown nuTPort;
         private IPAddressControlLib.IPAddressControl ipTHost;
@@ -199,12 +199,12 @@ namespace RallaTro.Desktop
 
 		private void bClose_Click(object sender, System.EventArgs e)
 		{
-			// T is set only once a transfer has started; the worker is disconnected before the
+			// commThread is set only once a transfer has started; the worker is disconnected before the
 			// thread is aborted.
-			if(T != null)
+			if(commThread != null)
 			{
 				commWorker.Disconnect();
-				T.Abort();
+				commThread.Abort();
 			}
 			this.Close();
 		}
@@ -418,8 +418,8 @@ namespace RallaTro.Desktop
             // The worker receives the whole CommunicationData object, and its result and xml
             // fields are how it reports back; result is reset to 0 just before so the wait loop
             // cannot exit at once.
-            T = new Thread(new ParameterizedThreadStart(commWorker.Communicate));
-            T.Start(tmp);
+            commThread = new Thread(new ParameterizedThreadStart(commWorker.Communicate));
+            commThread.Start(tmp);
             // Blocks here until the worker thread sets tmp.result to a nonzero value; DoEvents
             // keeps the dialog painting and responsive meanwhile, so buttons such as Close can
             // fire while this loop is still on the stack. Any result other than 0 ends the wait; 2
@@ -511,12 +511,12 @@ namespace RallaTro.Desktop
 
 		private void Load()
 		{
-			if(odConfigururation.ShowDialog() == DialogResult.OK)
+			if(odConfiguration.ShowDialog() == DialogResult.OK)
 			{
                 // A file that cannot be read or is not a connection file is refused with a message.
                 try
                 {
-                    string props = File.ReadAllText(odConfigururation.FileName);
+                    string props = File.ReadAllText(odConfiguration.FileName);
                     SetConnectionProperties(props);
                 }
                 catch
@@ -624,7 +624,7 @@ namespace RallaTro.Desktop
             this.lRSAJComPort = new System.Windows.Forms.Label();
             this.bLoad = new System.Windows.Forms.Button();
             this.bSave = new System.Windows.Forms.Button();
-            this.odConfigururation = new System.Windows.Forms.OpenFileDialog();
+            this.odConfiguration = new System.Windows.Forms.OpenFileDialog();
             this.sdConfiguration = new System.Windows.Forms.SaveFileDialog();
             this.bHelp = new System.Windows.Forms.Button();
             this.lPort = new System.Windows.Forms.Label();
@@ -1262,10 +1262,10 @@ namespace RallaTro.Desktop
             this.bSave.UseVisualStyleBackColor = true;
             this.bSave.Click += new System.EventHandler(this.bSave_Click);
             // 
-            // odConfigururation
+            // odConfiguration
             // 
-            this.odConfigururation.DefaultExt = "XML";
-            this.odConfigururation.Filter = "*.XML|*.XML";
+            this.odConfiguration.DefaultExt = "XML";
+            this.odConfiguration.Filter = "*.XML|*.XML";
             // 
             // sdConfiguration
             // 

@@ -157,7 +157,7 @@ namespace Tests
             Answer(() => Call(dialog, "bSave_Click", null, EventArgs.Empty), OK);
 
             var other = new fCommunicate();
-            Get<OpenFileDialog>(other, "odConfigururation").FileName = file;
+            Get<OpenFileDialog>(other, "odConfiguration").FileName = file;
             Answer(() => Call(other, "bLoad_Click", null, EventArgs.Empty), OK);
             Assert.Equal(Element(iris).CommSettings, other.GetConnectionProperties().InnerXml);
             File.Delete(file);

@@ -1130,10 +1130,10 @@ namespace RallaTro.Desktop.classes
 			if (fc.ShowDialog() == DialogResult.OK) {
 
                 // The device XML is compared with the XML of the current subtree.
-                string SWRCTree = TTObjectFactory.GetTreeXml(treeNode).OuterXml;
+                string treeXml = TTObjectFactory.GetTreeXml(treeNode).OuterXml;
                 fCompareResult fr = new fCompareResult();
                 fr.xml1 = fc.xml;
-                fr.xml2 = SWRCTree;
+                fr.xml2 = treeXml;
                 fr.ShowDialog();
                 fr.Dispose();
 			}
