@@ -91,8 +91,7 @@ namespace Devices {
             // A cached command byte returns the stored reply without touching the line. A 0x25
             // write drops the cached 0x24 reply, so the next read asks the panel again.
             if (bases.ContainsKey(base2look)) {
-                byte[] ret = bases[base2look];
-                return ret;
+                return bases[base2look];
             }
             // A 0x25 write is rebuilt into the panel's 77-byte memory layout before framing, so
             // the caller passes values in application field order.

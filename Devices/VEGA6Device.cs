@@ -110,8 +110,7 @@ namespace Devices
             // also changes what later callers get.
             if (this.bases.ContainsKey(code))
             {
-                byte[] response = this.bases[code];
-                return response;
+                return this.bases[code];
             }
 
             #endregion
