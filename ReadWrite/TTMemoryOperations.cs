@@ -129,7 +129,7 @@ namespace ReadWrite
                 // byte[1] is returned unchanged if the method never assigns it.
                 device.GetType().InvokeMember(operation, BindingFlags.InvokeMethod, null, null, arg);
 
-                return ((byte[])arg[1]);
+                return (byte[])arg[1];
             }
             else
                 return String2ByteArray(data);
