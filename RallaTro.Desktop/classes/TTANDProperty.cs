@@ -203,8 +203,7 @@ namespace RallaTro.Desktop.classes
         {
             // Goes through GetValue, so a nested AND property yields its children's combined
             // value, cut to Size.
-            int result = TTObjectFactory.BytesToInt(GetValue(), Size);
-            return result;
+            return TTObjectFactory.BytesToInt(GetValue(), Size);
         }
 
         //Parse the properties to store the value

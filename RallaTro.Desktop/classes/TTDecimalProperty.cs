@@ -174,7 +174,7 @@ namespace RallaTro.Desktop.classes
         public override byte[] GetDefaultValue()
         {
             // The default is VALUE1, or MIN1 when VALUE1 is absent.
-            byte[] temp = BitConverter.GetBytes(Convert.ToInt32(_value1));
+            byte[] temp = BitConverter.GetBytes(_value1);
             byte[] data = new byte[Size];
             for (int y = 0; y < Size; y++)
                 data[y] = temp[y];

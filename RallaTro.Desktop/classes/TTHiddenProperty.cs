@@ -38,7 +38,7 @@ namespace RallaTro.Desktop.classes
         {
             // BitConverter gives the four bytes in machine order, little-endian on Windows: 258
             // gives 02 01 00 00.
-            byte[] data = BitConverter.GetBytes((Convert.ToInt32(_value)));
+            byte[] data = BitConverter.GetBytes(_value);
             byte[] results = new byte[Size];
             for (int i = 0; i < Size; i++)
             {
@@ -59,8 +59,7 @@ namespace RallaTro.Desktop.classes
 
         public override int GetAndResult()
         {
-            int result = Convert.ToInt32(_value);
-            return result & And;
+            return _value & And;
         }
 
         public override void SetAndResult(int value)

@@ -135,7 +135,7 @@ namespace RallaTro.Desktop.classes
          */
         public override byte[] GetDefaultValue()
         {
-            byte[] temp = BitConverter.GetBytes(Convert.ToInt32(_value));
+            byte[] temp = BitConverter.GetBytes(_value);
             byte[] data = new byte[Size];
             for (int y = 0; y < Size; y++)
                 data[y] = temp[y];

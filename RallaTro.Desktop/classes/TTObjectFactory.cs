@@ -522,9 +522,9 @@ namespace RallaTro.Desktop.classes
             int retval = 0;
             switch (size)
             {
-                case 1: retval = (int)val[0]; break;
-                case 2: retval = (int)BitConverter.ToInt16(val, 0); break;
-                case 4: retval = (int)BitConverter.ToInt32(val, 0); break;
+                case 1: retval = val[0]; break;
+                case 2: retval = BitConverter.ToInt16(val, 0); break;
+                case 4: retval = BitConverter.ToInt32(val, 0); break;
             }
             return retval;
         }
