@@ -56,9 +56,9 @@ namespace Devices
 			media.OnDisconnected += new EventHandler(MediaDisconnected);
 			media.OnError +=new Medias.ErrorOccuredEvent(MediaError);
 			media.OnSent += new EventHandler(MediaSent);
-			CommunicationStatus co = media.Connect(connectionProperties);
-			isConnected = (co == CommunicationStatus.OK);
-			return co;
+			CommunicationStatus status = media.Connect(connectionProperties);
+			isConnected = (status == CommunicationStatus.OK);
+			return status;
 		}
 		private void MediaSent(object sender, EventArgs e)
 		{

@@ -98,7 +98,7 @@ namespace Devices
         #endregion
         #endregion
 
-        #region sending commnads
+        #region sending commands
 
         public override byte[] SendCommand(byte[] command)
         {
