@@ -697,8 +697,7 @@ namespace Devices
             string tmp = "";
             for (int i = bytePos; i < bytePos + length; i++)
             {
-                byte par = data[i];
-                tmp += par.ToString("x2").ToUpper();
+                tmp += data[i].ToString("x2").ToUpper();
             }
             result = CommonFuncs.GetUnicodeValue(tmp);
         }

@@ -696,8 +696,7 @@ namespace Devices {
         public static void BYTE2HEX(byte[] data, int bytePos, int length, ref string result) {
             string hexString = "";
             for (int i = bytePos; i < (bytePos + length); i++) {
-                byte aByte = data[i];
-                hexString += aByte.ToString("x2");
+                hexString += data[i].ToString("x2");
             }
             result = CommonFuncs.GetUnicodeValue(hexString);
         }

@@ -187,11 +187,10 @@ namespace Devices
             string t = "";
             for (int bc = bytePos; bc < (bytePos + length); bc++)
             {
-                byte data_byte = data[bc];
                 // Two lowercase digits a byte, so 0x05 gives "05" and 0x1A gives "1a". Each of those
                 // characters is then hex-encoded as UTF-16 by GetUnicodeValue, so {0x1A} ends as
                 // "31006100".
-                t += data_byte.ToString("x2");
+                t += data[bc].ToString("x2");
 
             }
             result = GetUnicodeValue(t);

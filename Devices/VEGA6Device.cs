@@ -222,7 +222,7 @@ namespace Devices
 
             // Bits 4 and 5 of input[19] choose how the two numbers and their prefixes are stored.
             // Only mode 0x10 differs, and it packs an extra nibble below each number.
-            byte tmp = Convert.ToByte(input[19] & 0x30);//format tel1 & format tel2
+            byte mode = Convert.ToByte(input[19] & 0x30);//format tel1 & format tel2
 
             short num1 = BitConverter.ToInt16(input, 20);
             short num2 = BitConverter.ToInt16(input, 23);
@@ -231,7 +231,7 @@ namespace Devices
             short num1ext = input[109];
             short num2ext = input[110];
 
-            switch (tmp)
+            switch (mode)
             {
                 case 0x00:
                     Array.Copy(BitConverter.GetBytes(num1), 0, output, 12, 2);
@@ -383,9 +383,9 @@ namespace Devices
             output.Add(input[58]);
             output.Add(input[59]);
 
-            byte tmp = Convert.ToByte(input[51] & 0x30);//format tel1 & format tel2
+            byte mode = Convert.ToByte(input[51] & 0x30);//format tel1 & format tel2
 
-            output.Add(tmp);
+            output.Add(mode);
 
             short num1 = 0;
             short num2 = 0;
@@ -394,7 +394,7 @@ namespace Devices
             byte num1ext = 0;
             byte num2ext = 0;
 
-            switch (tmp)
+            switch (mode)
             {
                 case 0x00:
                     // Modes 0x00 and 0x20 keep a 13-bit number. Mode 0x30 keeps all 16 bits.
@@ -884,9 +884,8 @@ namespace Devices
             string temp = "";
             for (int i = bytePos; i < bytePos+length; i++)
             {
-                byte tmp = data[i];
                 // Two digits a byte, so 0x05 becomes "05" and 0x15 becomes "15".
-                temp += tmp.ToString("x2");
+                temp += data[i].ToString("x2");
             }
             result = CommonFuncs.GetUnicodeValue(temp);
         }
