@@ -199,8 +199,8 @@ namespace RallaTro.Desktop
 
 		private void bClose_Click(object sender, System.EventArgs e)
 		{
-			// commThread is set only once a transfer has started; the worker is disconnected before the
-			// thread is aborted.
+			// commThread is set only once a transfer has started; the worker is disconnected before
+			// the thread is aborted.
 			if(commThread != null)
 			{
 				commWorker.Disconnect();
